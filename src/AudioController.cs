@@ -226,7 +226,7 @@ public class AudioController : MonoBehaviour
 				}
 			}
         }
-		if (currentGameState == GameController.gameState.start)
+		if (currentGameState == GameController.gameState.startMenu)
         {
             _musicLerp = menuMusicLerp;
 

@@ -44,12 +44,12 @@ public class CageController : MonoBehaviour {
 	{
 		// Leaving the start screen for anything but the opening mutes both sources; returning to
 		// start restores them.
-		if(arg1 == GameController.gameState.start && arg2 != GameController.gameState.opening)
+		if(arg1 == GameController.gameState.startMenu && arg2 != GameController.gameState.opening)
 		{
 			audio.volume = 0;
 			audio_player.volume = 0;
 		}
-		if(arg2 == GameController.gameState.start)
+		if(arg2 == GameController.gameState.startMenu)
 		{
 			audio.volume = _globalAudioVolume;		
 			audio_player.volume = _globalAudioVolume;		

@@ -81,7 +81,7 @@ public class FacebookRankingController : MonoBehaviour, IMunerisCallback, IFaceb
         {
             Init();
         }
-        else if (newState == GameController.gameState.start)
+        else if (newState == GameController.gameState.startMenu)
         {
             resetFBFDScore();
         }

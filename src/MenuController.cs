@@ -86,7 +86,10 @@ public enum UIViewType
     NotEnoughGems,
     Update,
     ChangeTheme,
-    FeaturePage
+    FeaturePage,
+    AddEnergy,
+    Referral,
+    MissionClear
 }
 
 /// <summary>

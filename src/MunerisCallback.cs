@@ -22,7 +22,7 @@ public class MunerisCallback : IMunerisCallback, IVirtualStoreCallback, ITakeove
         if (takeoverEvent.Event == "dailyVideo")
             Debug.Log("OnTakeoverRequestStart: VAds");
 
-        if (takeoverEvent.Event == "continueByVideo")
+        if (takeoverEvent.Event == "continuebyvideo")
             Debug.Log("OnTakeoverRequestStart: Continue");
     }
 
@@ -32,7 +32,7 @@ public class MunerisCallback : IMunerisCallback, IVirtualStoreCallback, ITakeove
         if (takeoverEvent.Event == "dailyVideo")
             Debug.Log("OnTakeoverLoaded: VAds");
 
-        if (takeoverEvent.Event == "continueByVideo")
+        if (takeoverEvent.Event == "continuebyvideo")
             Debug.Log("OnTakeoverLoaded: Continue");
     }
 
@@ -42,7 +42,7 @@ public class MunerisCallback : IMunerisCallback, IVirtualStoreCallback, ITakeove
         if (takeoverEvent.Event == "dailyVideo")
             Debug.Log("OnTakeoverDismiss: VAds");
 
-        if (takeoverEvent.Event == "continueByVideo")
+        if (takeoverEvent.Event == "continuebyvideo")
             Debug.Log("OnTakeoverDismiss: Continue");
 
     }
@@ -55,7 +55,7 @@ public class MunerisCallback : IMunerisCallback, IVirtualStoreCallback, ITakeove
         if (takeoverEvent.Event == "dailyVideo")
             Debug.Log("OnTakeoverFail: VAds");
 
-        if (takeoverEvent.Event == "continueByVideo")
+        if (takeoverEvent.Event == "continuebyvideo")
             Debug.Log("OnTakeoverFail: Continue");
     }
 
@@ -71,7 +71,7 @@ public class MunerisCallback : IMunerisCallback, IVirtualStoreCallback, ITakeove
 			Debug.Log("OnTakeoveRequestEnd: VAds");
         }
 
-        if (takeoverEvent.Event == "continueByVideo")
+        if (takeoverEvent.Event == "continuebyvideo")
         {
             Debug.Log("OnTakeoveRequestEnd: Continue");
             continuedByVideo = true;

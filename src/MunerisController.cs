@@ -258,7 +258,7 @@ public class MunerisController : MonoBehaviour {
 				// the queue drains at once.
 				while(
 					(
-						currentGameState == GameController.gameState.menu ||
+						currentGameState == GameController.gameState.startMenu ||
 						currentGameState == GameController.gameState.opening ||
 						currentGameState == GameController.gameState.playing ||
 						currentGameState == GameController.gameState.characterStore ||
@@ -290,7 +290,7 @@ public class MunerisController : MonoBehaviour {
 				
 				while(
 					(
-						currentGameState == GameController.gameState.menu ||
+						currentGameState == GameController.gameState.startMenu ||
 						currentGameState == GameController.gameState.opening ||
 						currentGameState == GameController.gameState.playing ||
 						currentGameState == GameController.gameState.characterStore ||
@@ -338,7 +338,7 @@ public class MunerisController : MonoBehaviour {
 		} else if (gameState == GameController.gameState.characterStore) {
 			if (lastgameState == GameController.gameState.store) {
 				AttemptShowPromo("promo5");
-			} else if (lastgameState == GameController.gameState.menu) {
+			} else if (lastgameState == GameController.gameState.startMenu) {
 				AttemptShowPromo("promo2");
 			} else {
 				AttemptShowPromo("promo2");				
@@ -356,7 +356,7 @@ public class MunerisController : MonoBehaviour {
 			}
 		}
 		
-		if(gameState == GameController.gameState.menu) {
+		if(gameState == GameController.gameState.startMenu) {
 			if(lastgameState == GameController.gameState.pauseMenu || lastgameState == GameController.gameState.gameOver) {
 				
 				sf++;
@@ -365,7 +365,7 @@ public class MunerisController : MonoBehaviour {
 	}
 	
 	void onUITransFinished(UIViewType type) {
-		if(type != UIViewType.Title && type != UIViewType.Null) {
+		if(type != UIViewType.Title && type != UIViewType.None) {
 			reportEventsOnHold = false;
 			StartCoroutine(reportEvents());
 		}

@@ -1,0 +1,5 @@
+public enum GameSeries
+{
+	AstroBoy_Run,
+	DC_Run
+}

@@ -1,0 +1,58 @@
+/// <summary>
+/// What a menu button asks of GameController.guiEvent.
+/// </summary>
+public static class GuiEvents
+{
+	public enum GuiEventType
+	{
+		TapToStart,
+		NormalRun,
+		CornerRun,
+		Pause,
+		Unpause,
+		Resume,
+		Restart,
+		MainMenu,
+		Continue,
+		pay2continue,
+		VideoContinue,
+		GameOver,
+		GameOverNext,
+		BackMenuFromGameOver,
+		MissionReport,
+		Mission,
+		Stats,
+		Options,
+		Store,
+		CharacterStore,
+		CharStoreToStart,
+		BackMenuFromCharacterStore,
+		IAP,
+		IAPPop,
+		IAPPopup,
+		NotEnoughCoins,
+		DailyBonus,
+		WinPrize,
+		ConfirmWinPrize,
+		EarnCoins,
+		AddEnergy,
+		ChangeCamera,
+		LeaderBoard,
+		GPGSLeaderboard,
+		Ranking,
+		FBRanking,
+		PostScoreFB,
+		Poke,
+		LikeFacebook,
+		Referral,
+		Privacy,
+		FeaturePage,
+		OpenTakeoverUrl1,
+		OpenTakeoverUrl2,
+		ShowDynamicAds,
+		HideDynamicAds,
+		ClickedAds,
+		RemoveView,
+		ToPreviousState
+	}
+}

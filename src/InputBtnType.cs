@@ -1,0 +1,7 @@
+public enum InputBtnType
+{
+	Up,
+	Down,
+	Left,
+	Right
+}

@@ -1,0 +1,5 @@
+public enum PlayerSkill
+{
+	None,
+	Magnet
+}

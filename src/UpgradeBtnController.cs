@@ -1,0 +1,9 @@
+public static class UpgradeBtnController
+{
+	public enum UtilityType
+	{
+		Helmet,
+		Shield,
+		Boots
+	}
+}

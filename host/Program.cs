@@ -139,7 +139,12 @@ static class Program
 				break;
 			case "restart": EngineHost.ApplicationQuit(); Start(); break;
 			case "quit": return false;
-			default: Out("unknown command: " + a[0]); Step(); break;
+			case "help":
+				Out("left right up down back tap | swipe <dir> | gui <GuiEventType> | click <object> | send <object> <method> [arg] | wait <s> | show | missions"
+					+ " | close (popup) | pause | resume | control Swipe|Button|Tilt | restart | quit");
+				Step();
+				break;
+			default: Out("unknown command: " + a[0] + " (help lists them)"); Step(); break;
 		}
 		return true;
 	}

@@ -39,8 +39,8 @@ public class CellCollider : MonoBehaviour
     public bool canJumpOverDuck;
 
     /// <summary>
-    /// Set once a lean-edge stumble has been reported, so it is not reported again on later frames.
-    /// Both lean zones set and test this flag; the second flag is never set here.
+    /// Set once a lean-edge stumble has been reported, so it is not reported again on later frames,
+    /// one flag for each lean zone.
     /// </summary>
     private bool _hasStumbled1 = false;
     private bool _hasStumbled2 = false;
@@ -229,9 +229,9 @@ public class CellCollider : MonoBehaviour
                 if (player.tilt + _playerRadiusX <= l + lean2EdgeWidth || player.tilt - _playerRadiusX >= r - lean2EdgeWidth)
                 {
                     //hit edge
-                    if (!_hasStumbled1)
+                    if (!_hasStumbled2)
                     {
-                        _hasStumbled1 = true;
+                        _hasStumbled2 = true;
                         result = PlayerController.playerCollisionResult.noLeanStumble;
 
                     }

@@ -1962,7 +1962,7 @@ public class GameController : MonoBehaviour
 			break;
             case GuiEvents.GuiEventType.NotEnoughCoins:
             {
-                _Instance.guiEvent(GuiEvents.GuiEventType.NotEnoughCoins);
+                showNotEnoughCoins();
             }
             break;
             #region corner run
@@ -2553,6 +2553,8 @@ public class GameController : MonoBehaviour
 
     private void removeListener()
     {
+        PurchaseController.OnMoneyReceived -= onIAPMoneyReceived;
+        PurchaseController.OnGemReceived -= onIAPGemReceived;
         RoadController.OnThemeChangeCompleted -= onThemeChangeCompleted;
         DailyBonusController.OnFinishGetBonusGift -= onFinishGetBonusGift;
         PurchaseController.OnPurchasedCharNotEnoughCoins -= onPurchaseCharNotEnoughCoins;

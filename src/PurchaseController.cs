@@ -470,7 +470,9 @@ public class PurchaseController : MonoBehaviour, IMunerisCallback, IProductMessa
 
         if (map.cost > ((map.currency == CurrencyType.Coin) ? PlayerData.currency : PlayerData.gems))
         {
-            if (OnPurchasePowerUpNotEnoughCoins != null)
+            if (map.currency == CurrencyType.Gem)
+            { if (OnPurchasePowerUpNotEnoughGems != null) OnPurchasePowerUpNotEnoughGems(); }
+            else if (OnPurchasePowerUpNotEnoughCoins != null)
                 OnPurchasePowerUpNotEnoughCoins();
             return;
         }

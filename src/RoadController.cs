@@ -51,6 +51,8 @@ public class RoadController : MonoBehaviour
 	void Awake()
 	{
 		_instance = this;
+		// the tutorial's static constructor hooks GameController.OnGameInit, raised in GameController.Start
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(RoadTutorialController).TypeHandle);
 	}
 
 	void Start()

@@ -47,6 +47,12 @@ public class StaminaBar : MonoBehaviour
 		PowerupsController.PowerupEvent += powerupEvent;
 	}
 
+	void OnDestroy() {
+		GameController.OnStaminaChanged -= HandleGameControllerOnStaminaChanged;
+		GameController.OnGameStateChanged -= HandleGameControllerOnGameStateChanged;
+		PowerupsController.PowerupEvent -= powerupEvent;
+	}
+
 	void HandleGameControllerOnGameStateChanged (GameController.gameState arg1, GameController.gameState arg2)
 	{
 		// Refresh the alert and sound as soon as play begins, even before any stamina change

@@ -34,7 +34,17 @@ public static class TestGame
 		Environment.SetEnvironmentVariable("GAME_PREFS_FILE", prefs);
 		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", seed.ToString());
 		EngineHost.Reset();
+		// statics that a new process would start with
+		GameController.currentGameMode = GameMode.Normal;
+		MunerisCallback.watchedVideoAd = MunerisCallback.continuedByVideo = false;
 		GameScene.Build();
+		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
 		EngineHost.Run(0.5f);
 	}
+
+	// What a menu button does.
+	public static void Gui(GuiEvents.GuiEventType e) { GameScene.Game.guiEvent(e); EngineHost.Frame(); }
+
+	// Script exceptions the engine caught and logged during the test.
+	public static void NoScriptErrors() { Assert.Empty(EngineHost.Exceptions); }
 }

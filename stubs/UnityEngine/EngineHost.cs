@@ -104,6 +104,8 @@ namespace UnityEngine
 		public static void ApplicationQuit()
 		{
 			SendToAll("OnApplicationQuit", null);
+			// the quitting frame runs to its end, so what OnApplicationQuit started finishes
+			Frame();
 			PlayerPrefs.Save();
 		}
 

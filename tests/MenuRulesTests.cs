@@ -1,0 +1,118 @@
+using UnityEngine;
+using Xunit;
+using State = GameController.gameState;
+using Gui = GuiEvents.GuiEventType;
+using Missions = MissionsController.MissionList;
+
+// The rules under jobs 12-16: energy catch-up, lucky-draw tiers, mission unlock time, not-enough paths.
+public class MenuRulesTests
+{
+	// Points charged while away are granted at the start, and the part of a period already run is kept.
+	[Theory]
+	[InlineData(2400, 2, 4, 840)]
+	[InlineData(1000, 2, 2, 80)]
+	[InlineData(36000, 1, 5, -1)]
+	public void Energy_CatchUpAfterTimeAway(int awaySeconds, int before, int after, int secondsToNext)
+	{
+		string name = "EnergyAway" + awaySeconds;
+		TestGame.Start(name);
+		PlayerData.energy = before;
+		PlayerData.energyChargeStartTime = TimeManager.GetCurrentDateTime().AddSeconds(-awaySeconds).ToString();
+		EngineHost.ApplicationQuit();
+		TestGame.Start(name, keepSave: true);
+		Assert.Equal(after, PlayerData.energy);
+		if (secondsToNext >= 0)
+			Assert.InRange(EnergyController.GetInstance().getChargeRemainingSeconds(), secondsToNext - 3f, secondsToNext);
+	}
+
+	// Tier 2 until a video is watched, then tier 0, 1, 2; each tier samples its own chance table.
+	[Fact]
+	public void LuckyDraw_TierResetByVideoThenRises()
+	{
+		TestGame.Start("LuckyDrawTiers", settings: ("MUNERIS_CONFIG", "{\"takeovers\": [\"earncoinswithvideo\"]}"));
+		MunerisCallback.watchedVideoAd = false; // static: outlives the scene
+		DailyBonusController draw = DailyBonusController.instance;
+		draw.bonusCoins = new[] { 100 };
+		draw.bonusCoinChances = new[] { 1f };
+		draw.bonusCoins2 = new[] { 200, 250 };
+		draw.bonusCoinChances2 = new[] { 0f, 1f };
+		draw.bonusCoins3 = new[] { 300, 350 };
+		draw.bonusCoinChances3 = new[] { 0f, 0f }; // short of 1: the last prize
+		TestGame.Gui(Gui.WinPrize);
+		System.Func<int> prize = () =>
+		{
+			PlayerData.currency = 500;
+			TestGame.Gui(Gui.ConfirmWinPrize);
+			EngineHost.Run(2f);
+			return PlayerData.currency;
+		};
+		Assert.Equal(350, prize());
+		TestGame.Gui(Gui.EarnCoins);
+		Assert.Equal(100, prize());
+		Assert.Equal(250, prize());
+		Assert.Equal(350, prize());
+		TestGame.NoScriptErrors();
+	}
+
+	// Missions are saved and rewarded as they happen, or only when the run ends.
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void Missions_UnlockedNowOrAtFinish(bool atFinish)
+	{
+		TestGame.Start("MissionsAtFinish" + atFinish);
+		GlobalSettings.GetInstance().unlockMissionsAtFinish = atFinish;
+		PlayerData.setCharacterUnlocked("lizard", true);
+		int reward = GameScene.Setting.getMissionReward(Missions.Char2).coinQuantity;
+		TestGame.Gui(Gui.TapToStart);
+		MenuJobsTests.Until(() => GameScene.State == State.playing);
+		Assert.Equal(!atFinish, PlayerData.getMission(Missions.Char2));
+		Assert.Equal(atFinish ? 0 : reward, PlayerData.currency);
+		MenuJobsTests.Until(() => GameScene.State == State.gameOver, 90f);
+		Assert.True(PlayerData.getMission(Missions.Char2));
+		Assert.Equal(reward + GameScene.Game.currentCoins, PlayerData.currency);
+		TestGame.NoScriptErrors();
+	}
+
+	// Short of coins the not-enough-coins page opens; short of gems the not-enough-gems view; nothing is bought.
+	[Theory]
+	[InlineData("util", CurrencyType.Coin)]
+	[InlineData("util", CurrencyType.Gem)]
+	[InlineData("powerup", CurrencyType.Coin)]
+	[InlineData("powerup", CurrencyType.Gem)]
+	[InlineData("upgrade", CurrencyType.Coin)]
+	[InlineData("upgrade", CurrencyType.Gem)]
+	[InlineData("energy", CurrencyType.Gem)]
+	[InlineData("draw", CurrencyType.Coin)]
+	[InlineData("button", CurrencyType.Coin)]
+	public void Purchase_NotEnoughCoinsOrGems(string item, CurrencyType currency)
+	{
+		TestGame.Start("NotEnough" + item + currency);
+		PlayerData.currency = 99;
+		int cost = currency == CurrencyType.Coin ? 100 : 1, magnet = PlayerData.powerupMagnet;
+		PurchaseController store = PurchaseController.GetInstance();
+		switch (item)
+		{
+			case "util": store.tryBuyUtil(new UtilMapping { type = StoreUtil.UtilityType.Ahead1000, currency = currency, cost = cost }); break;
+			case "powerup": store.tryBuyPowerup(new PowerupMapping { type = PowerupsController.PowerupType.Magnet, level = magnet + 1, currency = currency, cost = cost }); break;
+			case "upgrade": Assert.False(store.tryBuyUpgrade(new UpgradeMapping { type = UpgradeBtnController.UtilityType.Helmet, level = 1, currency = currency, cost = cost })); break;
+			case "energy": Assert.False(store.tryBuyEnergy()); break;
+			case "draw": Assert.False(store.tryBuyWinPrize()); break;
+			case "button": GameScene.Game.guiEvent(Gui.NotEnoughCoins); break;
+		}
+		EngineHost.Frame();
+		Assert.Equal(99, PlayerData.currency);
+		Assert.Equal(0, PlayerData.gems);
+		Assert.Equal(0, PlayerData.utilsAhead1000 + PlayerData.utilsHelmet);
+		Assert.Equal(magnet, PlayerData.powerupMagnet);
+		Assert.Equal(5, PlayerData.energy);
+		if (currency == CurrencyType.Coin)
+			Assert.Equal(State.notEnoughCoins, GameScene.State);
+		else
+		{
+			Assert.Equal(State.startMenu, GameScene.State);
+			Assert.Equal(UIViewType.NotEnoughGems, GameScene.Menu.GetTopView());
+		}
+		TestGame.NoScriptErrors();
+	}
+}

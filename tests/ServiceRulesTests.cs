@@ -1,0 +1,91 @@
+using System;
+using UnityEngine;
+using Xunit;
+using G = GuiEvents.GuiEventType;
+
+// The save-data checks and migration, and the view stack.
+public class ServiceRulesTests
+{
+	// A coins or gems entry edited by hand: its amount no longer hashes to the check entry, or the
+	// check entry no longer hashes to the second one. The game refuses the value by throwing.
+	[Theory]
+	[InlineData("Coins", false)]
+	[InlineData("Coins", true)]
+	[InlineData("Gems", false)]
+	public void TamperCheck_HandEditedCoinsOrGemsAreCaught(string entry, bool rehashed)
+	{
+		TestGame.Start("tamper-" + entry + rehashed);
+		PlayerData.currency = 800;
+		PlayerData.gems = 9;
+		string other = entry == "Coins" ? "Gems" : "Coins";
+		PlayerPrefs.SetString("a" + entry, PlayerPrefs.GetString("a" + other));
+		if (rehashed) PlayerPrefs.SetString("c" + entry, PlayerPrefs.GetString("c" + other));
+		PlayerPrefs.Save();
+
+		TestGame.Start("tamper-" + entry + rehashed, keepSave: true);
+		Func<object> read = () => entry == "Coins" ? PlayerData.currency : PlayerData.gems;
+		Assert.Throws<NullReferenceException>(read);
+		Assert.Equal(entry == "Coins" ? 9 : 800, entry == "Coins" ? PlayerData.gems : PlayerData.currency);
+	}
+
+	// An old save (legacy coin entry, values under the old key) is re-encrypted with the install id
+	// and marked version 2; a save without a version also has its scores reset.
+	[Theory]
+	[InlineData(null, 0)]
+	[InlineData("1", 4000)]
+	public void SaveMigration_OldSavesAreReencrypted(string version, int highScoreAfter)
+	{
+		string name = "migrate-" + (version ?? "none");
+		TestGame.Start(name);
+		string oldKey = version == null ? "OLD_SAVE_KEY_PLACEHOLDER" : SystemInfo.deviceUniqueIdentifier;
+		TEA tea = new TEA();
+		PlayerPrefs.DeleteAll();
+		if (version != null) PlayerPrefs.SetString("saveVersion", version);
+		PlayerPrefs.SetString("availableCoins", tea.Encrypt("1500", oldKey));
+		PlayerPrefs.SetString("highestScore", tea.Encrypt("4000", oldKey));
+		PlayerPrefs.SetString("energy", tea.Encrypt("3", oldKey));
+		PlayerPrefs.Save();
+
+		TestGame.Start(name, keepSave: true);
+		Assert.Equal("2", PlayerPrefs.GetString("saveVersion"));
+		Assert.Equal(1500, GameScene.Menu.GetProperty(UIPropertyType.int_OwnedCoins));
+		Assert.True(PlayerPrefs.HasKey("cCoins"));
+		Assert.Equal(3, PlayerData.energy);
+		Assert.Equal(highScoreAfter, PlayerData.highestScore);
+		TestGame.NoScriptErrors();
+	}
+
+	// Views stack without duplicates; the back key is ignored under a view; the top one pops first
+	// and any one can be removed from below.
+	[Fact]
+	public void ViewStack_AddPopRemove_BackBlockedUnderAView()
+	{
+		TestGame.Start("viewstack");
+		MenuController m = GameScene.Menu;
+		TestGame.Gui(G.AddEnergy);
+		TestGame.Gui(G.Referral);
+		TestGame.Gui(G.AddEnergy);
+		Assert.Equal(new[] { UIViewType.AddEnergy, UIViewType.Referral }, m.ownedViews);
+		Assert.Equal(UIViewType.Referral, m.GetTopView());
+		Assert.True(GameScene.Find("View_Referral").activeSelf);
+
+		Input.QueueKeyDown(KeyCode.Escape);
+		EngineHost.Frame();
+		Assert.False(MenuController.isShowingYesCancelDialog);
+
+		TestGame.Gui(G.RemoveView);
+		Assert.Equal(UIViewType.AddEnergy, m.GetTopView());
+		Assert.False(GameScene.Find("View_Referral").activeSelf);
+		Assert.True(m.AddView(UIViewType.IAP));
+		Assert.True(m.RemoveView(UIViewType.AddEnergy));
+		Assert.False(m.RemoveView(UIViewType.AddEnergy));
+		Assert.Equal(UIViewType.IAP, m.GetTopView());
+		TestGame.Gui(G.RemoveView);
+		Assert.Equal(UIViewType.None, m.GetTopView());
+
+		Input.QueueKeyDown(KeyCode.Escape);
+		EngineHost.Frame();
+		Assert.True(MenuController.isShowingYesCancelDialog);
+		TestGame.NoScriptErrors();
+	}
+}

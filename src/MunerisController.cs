@@ -133,20 +133,32 @@ public class MunerisController : MonoBehaviour {
 	}
 
 	public int HasAdsCount() {
-		return 0;
+		return HasAdsIndices().Count;
 	}
 	public List<int> HasAdsIndices() {
 		List<int> ret = new List<int>();
+		Hashtable cargo = Muneris.Muneris.GetCargo();
+		for (int i = 0; cargo != null && i < HasAdsCargos.Count; i++) {
+			if (cargo.ContainsKey(HasAdsCargos[i]) && bool.Parse(cargo[HasAdsCargos[i]].ToString()))
+				ret.Add(i);
+		}
 		return ret;
 	}
 	
 	public List<string> GetAdsImageUrls() {
-		List<string> ret = new List<string>();
-		return ret;
+		return GetAdsCargos(AdsImageCargos);
 	}
 	
 	public List<string> GetAdsLinkUrls() {
+		return GetAdsCargos(AdsUrlLinkCargos);
+	}
+
+	// The cargo values under keys, one for each ad that has_ads turns on.
+	List<string> GetAdsCargos(List<string> keys) {
 		List<string> ret = new List<string>();
+		Hashtable cargo = Muneris.Muneris.GetCargo();
+		foreach (int i in HasAdsIndices())
+			ret.Add(cargo[keys[i]].ToString());
 		return ret;
 	}
 	

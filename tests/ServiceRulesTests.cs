@@ -28,6 +28,21 @@ public class ServiceRulesTests
 		Assert.Equal(entry == "Coins" ? 9 : 800, entry == "Coins" ? PlayerData.gems : PlayerData.currency);
 	}
 
+	// Featured takeovers come from the cargo: has_ads turns an ad on, and its image and link are read
+	// for the ads that are on, so the set made for that count shows and its button opens the link.
+	[Fact]
+	public void FeaturedTakeovers_OnlyTheAdsTheCargoTurnsOn()
+	{
+		TestGame.Start("featured", settings: ("MUNERIS_CONFIG", "{\"cargo\": {\"has_ads\": false, \"has_ads2\": \"true\","
+			+ " \"ads_image_url2\": \"file:///none.png\", \"ads_link_url\": \"one\", \"ads_link_url2\": \"two\"}}"));
+		Assert.Equal(true, GameScene.Menu.GetProperty(UIPropertyType.bool_muneris_has_ads));
+		Assert.Equal(new[] { "two" }, MunerisController.GetInstance().GetAdsLinkUrls());
+		TestGame.Gui(GuiEvents.GuiEventType.FeaturePage);
+		Assert.True(GameScene.Find("TakeoverButton").activeSelf);
+		TestGame.Gui(GuiEvents.GuiEventType.OpenTakeoverUrl1);
+		TestGame.NoScriptErrors();
+	}
+
 	// An old save (legacy coin entry, values under the old key) is re-encrypted with the install id
 	// and marked version 2; a save without a version also has its scores reset.
 	[Theory]

@@ -30,7 +30,6 @@ public class MenuRulesTests
 	public void LuckyDraw_TierResetByVideoThenRises()
 	{
 		TestGame.Start("LuckyDrawTiers", settings: ("MUNERIS_CONFIG", "{\"takeovers\": [\"earncoinswithvideo\"]}"));
-		MunerisCallback.watchedVideoAd = false; // static: outlives the scene
 		DailyBonusController draw = DailyBonusController.instance;
 		draw.bonusCoins = new[] { 100 };
 		draw.bonusCoinChances = new[] { 1f };

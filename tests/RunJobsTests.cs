@@ -13,9 +13,6 @@ static class RunDriver
 
 	public static void Start(string name, int seed = 1, params (string, string)[] settings)
 	{
-		// statics as a new process has them on a fresh save (the tests share one process)
-		RoadTutorialController.LatestTutorialTriggered = -1;
-		GameController.currentGameMode = GameMode.Normal;
 		TestGame.Start(name, false, seed, settings);
 	}
 

@@ -61,7 +61,7 @@ public static class GameScene
 		info.hasFacebook = true;
 		info.canGooglePlayServices = true;
 		info.gameControlType = GameControlType.Swipe;
-		info.consumablePackageMappings = new[] { Pack(CurrencyType.Gem, 5, "gems5"), Pack(CurrencyType.Gem, 20, "gems20"), Pack(CurrencyType.Coin, 5000, "coins2") };
+		info.consumablePackageMappings = new[] { Pack(CurrencyType.Gem, 5, "7"), Pack(CurrencyType.Gem, 20, "8"), Pack(CurrencyType.Coin, 5000, "2") };
 		info.dailyRewardMappings = new[] { new DailyRewardMapping(), new DailyRewardMapping(), new DailyRewardMapping() };
 		List<MissionReward> rewards = new List<MissionReward>();
 		for (int i = 0; i < (int)MissionsController.MissionList.NONE; i++)

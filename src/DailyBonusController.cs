@@ -273,6 +273,7 @@ public class DailyBonusController : MonoBehaviour
     IEnumerator finishGetBonusProcess()
     {
         yield return new WaitForSeconds(1f);
+        if (OnFinishGetBonusGift != null) OnFinishGetBonusGift();
     }
     #endregion
 

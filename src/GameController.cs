@@ -2470,6 +2470,8 @@ public class GameController : MonoBehaviour
     private IEnumerator disableThemeTitle(int waitTime)
     {
         yield return new WaitForSeconds(waitTime);
+        uiLabel_ThemeName.text = string.Empty;
+        disableMapAnimation();
     }
 
     public UILabel uiLabel_DistanceToNext;

@@ -14,7 +14,8 @@ public class LocalizedPrice : MonoBehaviour
     public string str5;
 
     /// <summary>
-    /// Start overwrites any inspector values with these fixed prices.
+    /// Start overwrites any inspector values with these fixed prices, until the store's local
+    /// prices arrive.
     /// </summary>
     void Start()
     {
@@ -23,6 +24,23 @@ public class LocalizedPrice : MonoBehaviour
         str3 = "USD 19.99";
         str4 = "USD 49.99";
         str5 = "USD 99.99";
+        MunerisCallback.onPriceUpdated += onPriceUpdated;
+        onPriceUpdated();
+    }
+
+    void OnDestroy()
+    {
+        MunerisCallback.onPriceUpdated -= onPriceUpdated;
+    }
+
+    void onPriceUpdated()
+    {
+        System.Collections.Generic.Dictionary<string, string> prices = MunerisCallback.iapPackagePriceDict;
+        if (prices.ContainsKey("coins1")) str1 = prices["coins1"];
+        if (prices.ContainsKey("coins2")) str2 = prices["coins2"];
+        if (prices.ContainsKey("coins3")) str3 = prices["coins3"];
+        if (prices.ContainsKey("coins4")) str4 = prices["coins4"];
+        if (prices.ContainsKey("coins5")) str5 = prices["coins5"];
     }
 
     /// <summary>

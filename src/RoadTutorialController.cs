@@ -64,6 +64,9 @@ public class RoadTutorialController {
         // Persist the highest index triggered, and reset the corner flag so the next corner run
         // shows its tutorial again.
         PlayerData.currentRoadTutorialProgress = LatestTutorialTriggered;
+        // The daily bonus waits for this key: it is due only once the last step has been shown.
+        if (LatestTutorialTriggered >= LastTutorialIndex)
+            PlayerPrefs.SetInt("LastTutorial", LatestTutorialTriggered);
         if(GameController.isCornerRun)
             didShowCornerTutor = false;
     }

@@ -144,6 +144,9 @@ public class MenuJobsTests
 		Assert.Contains(prize, draw.bonusCoins3);
 		Assert.Equal(500 + prize, PlayerData.currency);
 		Assert.Equal(prize, PlayerData.totalCoins);
+		// the chest done, the prize button is used up
+		Until(() => !Game.winPrizeButton.collider.enabled, 5f);
+		Assert.Equal("egg04Preview", Game.winPrizeButton.GetComponent<UISprite>().spriteName);
 
 		PlayerData.currency = 499;
 		TestGame.Gui(Gui.ConfirmWinPrize);

@@ -114,4 +114,23 @@ public class MenuRulesTests
 		}
 		TestGame.NoScriptErrors();
 	}
+
+	// The daily stamp comes due only for a player who has been through the whole road tutorial.
+	[Fact]
+	public void DailyStamp_DueOnlyOnceTheRoadTutorialIsDone()
+	{
+		TestGame.Start("DailyStamp");
+		MenuJobsTests.Click("DebugAddDay");
+		EngineHost.Run(1f);
+		Assert.Equal(State.startMenu, GameScene.State);
+
+		RoadTutorialController.LatestTutorialTriggered = RoadTutorialController.LastTutorialIndex;
+		TestGame.Gui(Gui.TapToStart);
+		EngineHost.Run(1.5f);
+		TestGame.Gui(Gui.Pause);
+		TestGame.Gui(Gui.MainMenu);
+		MenuJobsTests.Click("DebugAddDay");
+		EngineHost.Run(1f);
+		Assert.Equal(State.dailyBonus, GameScene.State);
+	}
 }

@@ -173,6 +173,20 @@ public class RunRulesTests
 		Assert.Equal(price.ToString(), GameScene.Menu.GetProperty(UIPropertyType.string_ContinuePrice));
 		Assert.Equal(payable, GameScene.Find("ContinueAvailable").activeSelf);
 		if (currency == CurrencyType.Gem && !payable)
-			Assert.Equal("gems5", GameScene.Menu.iapBtn.packageName);
+			Assert.Equal("7", GameScene.Menu.iapBtn.packageName);
+	}
+
+	// A new theme's title and map labels show for three seconds, then clear.
+	[Fact]
+	public void ThemeTitle_ShownThenCleared()
+	{
+		RunDriver.Start("rule-theme-title");
+		GlobalSettings.GetInstance().numCellsToSwitchTheme = 6;
+		RunDriver.Play();
+		Assert.True(RunDriver.Until(() => RunDriver.G.uiLabel_ThemeName.text == "Forest", 10f));
+		Assert.True(RunDriver.G.isShowingMap);
+		EngineHost.Run(3.1f);
+		Assert.Equal(string.Empty, RunDriver.G.uiLabel_ThemeName.text);
+		Assert.False(RunDriver.G.isShowingMap);
 	}
 }

@@ -176,7 +176,7 @@ public class ServiceJobsTests
 	{
 		Action words = () => Localization.instance.languages["English"] = new Dictionary<string, string> { { "Tap to start", "Tap to run!" } };
 		EngineHost.Resetting += words;
-		try { TestGame.Start("job26"); }
+		try { TestGame.Start("job26", settings: ("MUNERIS_CONFIG", "{\"products\": [{\"packageId\": \"coins1\", \"price\": \"EUR 2,29\"}]}")); }
 		finally { EngineHost.Resetting -= words; }
 		UILabel title = GameScene.Find("TitleLabel").GetComponent<UILabel>();
 		Assert.Equal("Tap to run!", title.text);
@@ -186,7 +186,7 @@ public class ServiceJobsTests
 
 		TestGame.Gui(G.IAP);
 		EngineHost.Frame();
-		Assert.Equal("USD 1.99", GameScene.Find("PriceLabel1").GetComponent<UILabel>().text);
+		Assert.Equal("EUR 2,29", GameScene.Find("PriceLabel1").GetComponent<UILabel>().text);
 		Assert.Equal("USD 99.99", GameScene.Find("PriceLabel5").GetComponent<UILabel>().text);
 		TestGame.NoScriptErrors();
 	}

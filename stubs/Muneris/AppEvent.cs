@@ -7,17 +7,16 @@ using Muneris.Takeover;
 
 namespace Muneris.AppEvent
 {
-	public interface IAppEventCallback : IMunerisCallback { void OnEvent(string eventName, Hashtable args); }
+	public interface IAppEventCallback : IMunerisCallback { }
 
 	public static class AppEvents
 	{
 		public class ReportedEvent
 		{
 			public string Name;
-			public Hashtable Params;
 		}
 
-		// Every event that reached the SDK, in order (params copied, null when none).
+		// Every event that reached the SDK, in order.
 		public static readonly List<ReportedEvent> Reported = new List<ReportedEvent>();
 
 		static AppEvents() { EngineHost.Resetting += () => Reported.Clear(); }
@@ -26,7 +25,7 @@ namespace Muneris.AppEvent
 
 		public static void Report(string eventName, Hashtable param)
 		{
-			Reported.Add(new ReportedEvent { Name = eventName, Params = param == null ? null : new Hashtable(param) });
+			Reported.Add(new ReportedEvent { Name = eventName });
 			if (Takeovers.CheckAvailability(eventName) != null) Takeovers.Play(eventName);
 		}
 	}

@@ -9,15 +9,14 @@ namespace Muneris.Facebook
 	public interface IFacebookSessionCallback : IMunerisCallback
 	{
 		void OnFacebookLogin(FacebookSessionException exception);
-		void OnFacebookLogout(FacebookSessionException exception);
 	}
 
 	public interface IFacebookApiCallback : IMunerisCallback { void OnFacebookApiRespond(Hashtable graphObject, Hashtable cargo, FacebookApiException exception); }
-	public interface IFacebookDialogCallback : IMunerisCallback { void OnFacebookDialogRespond(Hashtable response, Hashtable cargo, FacebookDialogException exception); }
+	public interface IFacebookDialogCallback : IMunerisCallback { }
 
 	public class FacebookSessionException : MunerisException { public FacebookSessionException(string message) : base(message) { } }
 	public class FacebookApiException : MunerisException { public FacebookApiException(string message) : base(message) { } }
-	public class FacebookDialogException : MunerisException { public FacebookDialogException(string message) : base(message) { } }
+	public class FacebookDialogException : MunerisException { }
 
 	public static class Facebook
 	{

@@ -11,12 +11,12 @@ using UnityEngine;
 namespace Muneris
 {
 	public interface IMunerisCallback { }
-	public interface ITextMessageCallback : IMunerisCallback { void OnTextMessageReceive(TextMessage textMessage); }
-	public interface IUntypedMessagecallback : IMunerisCallback { void OnUntypedMessageReceive(Message message); }
+	public interface ITextMessageCallback : IMunerisCallback { }
+	public interface IUntypedMessagecallback : IMunerisCallback { }
 
 	public class MunerisException : Exception
 	{
-		public MunerisException(string message) : base(message) { }
+		public MunerisException(string message = null) : base(message) { }
 	}
 
 	public class Message

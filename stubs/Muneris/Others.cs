@@ -3,52 +3,32 @@
 // here raises them. Not the real SDK.
 namespace Muneris.AppState
 {
-	public interface IAppStateCallback : IMunerisCallback
-	{
-		void OnAppStateBackup(string owner, AppStateBackupException exception);
-		void OnAppStateRestore(string owner, AppStateRestoreException exception);
-		void OnAppStateConflict(string owner, AppStateConflict appStateConflict);
-	}
+	public interface IAppStateCallback : IMunerisCallback { }
 	public class AppStateConflict { }
-	public class AppStateBackupException : MunerisException { public AppStateBackupException(string message) : base(message) { } }
-	public class AppStateRestoreException : MunerisException { public AppStateRestoreException(string message) : base(message) { } }
+	public class AppStateBackupException : MunerisException { }
+	public class AppStateRestoreException : MunerisException { }
 }
 
 namespace Muneris.BannerAd
 {
-	public interface IBannerAdCallback : IMunerisCallback
-	{
-		void OnBannerAdInit(BannerAdEvent bannerAdEvent);
-		void OnBannerAdLoad(BannerAdEvent bannerAdEvent, BannerAdResponse bannerAdResponse);
-		void OnBannerAdDismiss(BannerAdEvent bannerAdEvent);
-		void OnBannerAdFail(BannerAdEvent bannerAdEvent, BannerAdException e);
-	}
+	public interface IBannerAdCallback : IMunerisCallback { }
 	public class BannerAdEvent { }
 	public class BannerAdResponse { }
-	public class BannerAdException : MunerisException { public BannerAdException(string message) : base(message) { } }
+	public class BannerAdException : MunerisException { }
 }
 
 namespace Muneris.CrashReport
 {
-	public interface ICrashReportCallback : IMunerisCallback
-	{
-		void OnPreviousSessionCrash();
-		void OnPreviousCrashDetect();
-	}
+	public interface ICrashReportCallback : IMunerisCallback { }
 }
 
 namespace Muneris.PushNotification
 {
-	public interface IPushMessageCallback : IMunerisCallback { void OnPushMessageReceive(PushMessage pushMessage); }
-	public interface IPushNotificationCallback : IMunerisCallback
-	{
-		void OnGooglePushRegister(string registrationId, GooglePushRegistrationException e);
-		void OnGooglePushUnregister(string registrationId, GooglePushRegistrationException e);
-		void OnApplePushRegister(string registrationId, ApplePushRegistrationException e);
-	}
+	public interface IPushMessageCallback : IMunerisCallback { }
+	public interface IPushNotificationCallback : IMunerisCallback { }
 	public class PushMessage : Message { }
-	public class GooglePushRegistrationException : MunerisException { public GooglePushRegistrationException(string message) : base(message) { } }
-	public class ApplePushRegistrationException : MunerisException { public ApplePushRegistrationException(string message) : base(message) { } }
+	public class GooglePushRegistrationException : MunerisException { }
+	public class ApplePushRegistrationException : MunerisException { }
 }
 
 namespace Muneris.Customer

@@ -10,14 +10,10 @@ namespace Muneris.Takeover
 		void OnTakeoverRequestStart(TakeoverEvent takeoverEvent);
 		void OnTakeoverLoaded(TakeoverEvent takeoverEvent);
 		void OnTakeoverDismiss(TakeoverEvent takeoverEvent);
-		void OnTakeoverFail(TakeoverEvent takeoverEvent, TakeoverException exception);
 		void OnTakeoveRequestEnd(TakeoverEvent takeoverEvent);
 	}
 
-	public class TakeoverException : MunerisException
-	{
-		public TakeoverException(string message) : base(message) { }
-	}
+	public class TakeoverException : MunerisException { }
 
 	public class TakeoverEvent
 	{

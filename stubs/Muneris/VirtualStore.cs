@@ -9,7 +9,6 @@ namespace Muneris.VirtualStore
 {
 	public interface IVirtualStoreCallback : IMunerisCallback
 	{
-		void OnProductsQuery(List<Product> products, VirtualStoreException exception);
 		void OnProductPackagesQuery(List<ProductPackage> productPackages, VirtualStoreException exception);
 	}
 
@@ -18,19 +17,14 @@ namespace Muneris.VirtualStore
 	public interface IPurchaseStatusCallback : IMunerisCallback
 	{
 		void OnProductPackagePurchase(ProductPackage productPackage, VirtualStoreException exception);
-		void OnProductPackageDefer(ProductPackage productPackage, VirtualStoreException exception);
-		void OnProductPackageRestore(List<ProductPackage> productPackages, VirtualStoreException exception);
 	}
 
 	public class VirtualStoreException : MunerisException
 	{
-		public VirtualStoreException(string message) : base(message) { }
+		public VirtualStoreException(string message = null) : base(message) { }
 	}
 
-	public class VirtualStorePurchaseCancelledException : VirtualStoreException
-	{
-		public VirtualStorePurchaseCancelledException(string message) : base(message) { }
-	}
+	public class VirtualStorePurchaseCancelledException : VirtualStoreException { }
 
 	public class Product
 	{

@@ -40,6 +40,6 @@ public class UIButtonTween : MonoBehaviour
 	void Finish()
 	{
 		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-			eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
+			eventReceiver.SendMessage(callWhenFinished, null, SendMessageOptions.DontRequireReceiver);
 	}
 }

@@ -47,7 +47,7 @@ public abstract class UITweener : MonoBehaviour
 			onFinished = null;
 			if (done != null) done(this);
 			if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
-				eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
+				eventReceiver.SendMessage(callWhenFinished, null, SendMessageOptions.DontRequireReceiver);
 		}
 		else Sample(mFactor, false);
 	}

@@ -26,7 +26,7 @@ namespace UnityEngine
 			playTime = 0f;
 		}
 		public void Stop() { playing = false; playTime = 0f; oneShotLeft = 0f; }
-		public void PlayOneShot(AudioClip c, float volumeScale = 1f)
+		public void PlayOneShot(AudioClip c)
 		{
 			if (c != null) oneShotLeft = Mathf.Max(oneShotLeft, c.length / Mathf.Max(Mathf.Abs(pitch), 0.01f));
 		}

@@ -13,14 +13,10 @@ namespace UnityEngine
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public T[] GetComponents<T>() => gameObject.GetComponents<T>();
 		public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 
 		public AudioSource audio => gameObject.audio;
 		public Animation animation => gameObject.animation;
 		public Collider collider => gameObject.collider;
-
-		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-			gameObject.SendMessage(methodName, value, options);
 
 		// Engine components (audio, animation, particles) follow their object's activation and time.
 		internal virtual void EngineActive(bool active) { }

@@ -99,20 +99,18 @@ namespace UnityEngine
 		}
 		public T GetComponentInChildren<T>() => (T)(object)GetComponentInChildren(typeof(T));
 
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
+		public T[] GetComponentsInChildren<T>()
 		{
 			var list = new List<Component>();
-			Collect(type, includeInactive, list);
-			return list.ToArray();
+			Collect(typeof(T), list);
+			return Array.ConvertAll(list.ToArray(), c => (T)(object)c);
 		}
-		void Collect(Type type, bool includeInactive, List<Component> list)
+		void Collect(Type type, List<Component> list)
 		{
-			if (!includeInactive && !activeInHierarchy) return;
+			if (!activeInHierarchy) return;
 			list.AddRange(GetComponents(type));
-			foreach (Transform child in transform.children) child.gameObject.Collect(type, includeInactive, list);
+			foreach (Transform child in transform.children) child.gameObject.Collect(type, list);
 		}
-		public T[] GetComponentsInChildren<T>(bool includeInactive = false) =>
-			Array.ConvertAll(GetComponentsInChildren(typeof(T), includeInactive), c => (T)(object)c);
 
 		public AudioSource audio => GetComponent<AudioSource>();
 		public Animation animation => GetComponent<Animation>();

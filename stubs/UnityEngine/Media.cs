@@ -23,11 +23,8 @@ namespace UnityEngine
 
 	public sealed class Sprite : Object
 	{
-		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public Vector2 pivot { get; private set; }
 		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) =>
-			new Sprite { texture = texture, rect = rect, pivot = pivot, name = texture != null ? texture.name : "" };
+			new Sprite { name = texture != null ? texture.name : "" };
 	}
 
 	public sealed class Material : Object
@@ -48,10 +45,7 @@ namespace UnityEngine
 		internal override Object CloneAsset() => new Material(this);
 	}
 
-	public class Renderer : Behaviour
-	{
-		public Material material;
-	}
+	public class Renderer : Behaviour { }
 
 	public sealed class SpriteRenderer : Renderer { }
 

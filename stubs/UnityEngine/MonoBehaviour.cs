@@ -51,7 +51,6 @@ namespace UnityEngine
 				if (co.owner == (object)this) co.done = true;
 		}
 
-		public void Invoke(string methodName, float time) => AddInvoke(methodName, time, -1f);
 		public void InvokeRepeating(string methodName, float time, float repeatRate) => AddInvoke(methodName, time, repeatRate);
 		void AddInvoke(string methodName, float time, float rate) =>
 			EngineHost.invokes.Add(new EngineHost.InvokeEntry { owner = this, name = methodName, due = EngineHost.now + time, rate = rate });

@@ -32,11 +32,11 @@ namespace UnityEngine
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteAll() => Values.Clear();
 
-		public static string GetString(string key, string defaultValue = "") => Get(key, "s") ?? defaultValue;
+		public static string GetString(string key) => Get(key, "s") ?? "";
 		public static void SetString(string key, string value) => Values[key] = new[] { "s", value ?? "" };
 
-		public static int GetInt(string key, int defaultValue = 0) =>
-			int.TryParse(Get(key, "i"), NumberStyles.Integer, CultureInfo.InvariantCulture, out int n) ? n : defaultValue;
+		public static int GetInt(string key) =>
+			int.TryParse(Get(key, "i"), NumberStyles.Integer, CultureInfo.InvariantCulture, out int n) ? n : 0;
 		public static void SetInt(string key, int value) => Values[key] = new[] { "i", value.ToString(CultureInfo.InvariantCulture) };
 	}
 }

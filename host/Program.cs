@@ -11,6 +11,7 @@ static class Program
 {
 	static string _popUp, _dialog, _bonus, _ad;
 	static bool _tutorialHooked;
+	static int _reported;
 
 	static void Main()
 	{
@@ -45,6 +46,7 @@ static class Program
 		// its static constructor reads the saves, so it is first touched once they are ready
 		if (!_tutorialHooked) RoadTutorialController.OnRoadTutorialTriggered += (i, d) => Out("road tutorial " + i);
 		_tutorialHooked = true;
+		GPGManager.authenticationSucceededEvent += id => Out("play games signed in: " + id);
 		Run(0.5f);
 	}
 
@@ -63,6 +65,32 @@ static class Program
 	{
 		double end = Time.time + seconds;
 		do Step(); while (Time.time < end - 1e-4);
+	}
+
+	/// <summary>
+	/// The value for send: none, an int, a text, or a record (such as a store mapping) whose public
+	/// fields take the values in order.
+	/// </summary>
+	static object Arg(GameObject go, string[] a)
+	{
+		if (a.Length < 4) return null;
+		Type p = null;
+		foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
+		{
+			System.Reflection.MethodInfo m = mb.GetType().GetMethod(a[2]);
+			if (m != null && m.GetParameters().Length == 1) p = m.GetParameters()[0].ParameterType;
+		}
+		if (p != null && p.IsClass && p != typeof(string) && p != typeof(object))
+		{
+			object record = Activator.CreateInstance(p);
+			System.Reflection.FieldInfo[] fields = p.GetFields();
+			for (int i = 0; i < fields.Length && i + 3 < a.Length; i++)
+				fields[i].SetValue(record, fields[i].FieldType.IsEnum ? Enum.Parse(fields[i].FieldType, a[i + 3], true)
+					: Convert.ChangeType(a[i + 3], fields[i].FieldType, System.Globalization.CultureInfo.InvariantCulture));
+			return record;
+		}
+		int n;
+		return int.TryParse(a[3], out n) ? (object)n : string.Join(" ", a, 3, a.Length - 3);
 	}
 
 	/// <summary>
@@ -106,9 +134,7 @@ static class Program
 				else if (cmd == "send" && a.Length < 3) Out("send <object> <method> [arg]");
 				else if (cmd == "send")
 				{
-					int n;
-					object v = a.Length < 4 ? null : int.TryParse(a[3], out n) ? (object)n : string.Join(" ", a, 3, a.Length - 3);
-					go.SendMessage(a[2], v);
+					go.SendMessage(a[2], Arg(go, a));
 				}
 				else if (go.GetComponent<InputBtn>() != null) go.SendMessage("OnPress", true);
 				else go.SendMessage("OnClick");
@@ -188,6 +214,7 @@ static class Program
 		}
 		Out("currency " + PlayerData.currency + ", gems " + PlayerData.gems + ", energy " + PlayerData.energy + ", high score " + PlayerData.highestScore
 			+ ", character " + PlayerData.currentCharacter + ", analytics sent " + Muneris.AppEvent.AppEvents.Reported.Count + ", time " + Time.time.ToString("0.0"));
+		if (g.currentGameState == GameController.gameState.characterStore) Out("shop: " + CharacterShopController.GetInstance().uiLabel_Name.text + ", " + CharacterShopController.GetInstance().uiLabel_Price.text);
 		if (g.currentGameState == GameController.gameState.gameOver) Out("game over: " + g.gameoverDeathReason.text + ", top score " + g.gameOverTopScoreLabel.text);
 	}
 
@@ -198,6 +225,7 @@ static class Program
 	{
 		GameController.OnGameStateChanged += (a, b) => Out("state " + a + " -> " + b);
 		GameController.OnNewHighscore += s => Out("new high score " + s);
+		GameController.OnStarSegmentLevelChanged += n => Out("star combo level " + n);
 		MenuController.OnViewAdded += v => Out("view + " + v);
 		MenuController.OnViewRemoved += v => Out("view - " + v);
 		MissionsController.OnMissionCompleted += m => Out("mission completed: " + m + " (" + MissionsController.getMissionName(m) + ")");
@@ -237,6 +265,10 @@ static class Program
 		_dialog = Changed(_dialog, text, "dialog: ");
 		GameObject ad = GameScene.Named["HardcodeAd"];
 		_ad = Changed(_ad, ad.activeSelf ? ad.GetComponentInChildren<UISprite>().spriteName : null, "hard-coded ad: ");
+		List<Muneris.AppEvent.AppEvents.ReportedEvent> sent = Muneris.AppEvent.AppEvents.Reported;
+		if (sent.Count < _reported) _reported = 0;
+		for (; _reported < sent.Count; _reported++)
+			Out("muneris event: " + sent[_reported].Name + (Muneris.Takeover.Takeovers.CheckAvailability(sent[_reported].Name) != null ? " (takeover shown)" : ""));
 		DailyBonusController b = DailyBonusController.instance;
 		_bonus = Changed(_bonus, b && b.uiLabel_IncreaseItem.enabled && b.uiLabel_IncreaseItem.text.Length > 0 ? b.uiLabel_IncreaseItem.text : null, "lucky draw prize: ");
 	}

@@ -68,6 +68,29 @@ static class Program
 	}
 
 	/// <summary>
+	/// What one object shows: active or not, its label, sprite, colour, sound and animation.
+	/// </summary>
+	static void ShowObject(string name)
+	{
+		GameObject go = GameScene.Find(name);
+		if (go == null) { Out("no object: " + name); return; }
+		string s = name + (go.activeInHierarchy ? " (active)" : " (inactive)");
+		UILabel label = go.GetComponent<UILabel>();
+		if (label != null) s += ", text \"" + label.text + "\"" + (label.font != null ? ", font " + label.font.name : "");
+		UISprite sprite = go.GetComponent<UISprite>();
+		if (sprite != null) s += ", sprite " + sprite.spriteName;
+		UIWidget widget = go.GetComponent<UIWidget>();
+		if (widget != null) s += ", colour " + widget.color;
+		AudioSource source = go.GetComponent<AudioSource>();
+		if (source != null) s += ", sound " + (source.clip != null ? source.clip.name : "-") + " at volume " + source.volume.ToString("0.00") + " pitch " + source.pitch.ToString("0.00");
+		Animation animation = go.GetComponent<Animation>();
+		if (animation != null)
+			foreach (AnimationState state in animation)
+				if (state.enabled) s += ", playing " + state.name;
+		Out(s);
+	}
+
+	/// <summary>
 	/// The value for send: none, an int, a text, or a record (such as a store mapping) whose public
 	/// fields take the values in order.
 	/// </summary>
@@ -145,7 +168,7 @@ static class Program
 				if (arg != null && float.TryParse(arg, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out s) && s >= 0) Run(s);
 				else { Out("wait <seconds>"); Step(); }
 				break;
-			case "show": Show(); Step(); break;
+			case "show": if (arg == null) Show(); else ShowObject(arg); Step(); break;
 			case "missions":
 				foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(Mission)))
 				{
@@ -166,7 +189,7 @@ static class Program
 			case "restart": EngineHost.ApplicationQuit(); Start(); break;
 			case "quit": return false;
 			case "help":
-				Out("left right up down back tap | swipe <dir> | gui <GuiEventType> | click <object> | send <object> <method> [arg] | wait <s> | show | missions"
+				Out("left right up down back tap | swipe <dir> | gui <GuiEventType> | click <object> | send <object> <method> [arg ...] | wait <s> | show [object] | missions"
 					+ " | close (popup) | pause | resume | control Swipe|Button|Tilt | restart | quit");
 				Step();
 				break;
@@ -238,6 +261,10 @@ static class Program
 			if (e == PlayerController.playerEventType.stopped) Out("death: " + p.deathReason);
 		};
 		PowerupsController.PowerupEvent += (t, pos, v) => Out("power-up " + t);
+		// a hit taken by the equipment shows only in its health
+		GameController.OnHealthHelmChanged += h => { if (GameScene.State == GameController.gameState.playing && h < PlayerData.utilsHelmet) Out("helmet took a hit, health " + h); };
+		GameController.OnHealthShieldChanged += h => { if (GameScene.State == GameController.gameState.playing && h < PlayerData.utilsShield) Out("shield took a hit, health " + h); };
+		GameController.OnHealthBootsChanged += h => { if (GameScene.State == GameController.gameState.playing && h < PlayerData.utilsBoots) Out("boots took a hit, health " + h); };
 		PurchaseController.OnPurchaseLoading += () => Out("purchase started");
 		PurchaseController.OnPurchaseFinished += () => Out("purchase finished");
 		PurchaseController.OnPurchaseCancelled += () => Out("purchase cancelled");
@@ -260,7 +287,7 @@ static class Program
 		if (!m) return;
 		_popUp = Changed(_popUp, m.ui_POPUP.activeSelf ? m.uiLable_PopUp.text : null, "popup: ");
 		UIYesCancel d = m.ui_YESCANCEL.gameObject.activeSelf ? m.ui_YESCANCEL : m.ui_YESCANCEL_big.gameObject.activeSelf ? m.ui_YESCANCEL_big : null;
-		string text = d == null ? null : (d == m.ui_YESCANCEL ? d.uiLabel_YesCancel_desc.text : m.ui_Corner_desc1.text + " / " + m.ui_Corner_desc2.text.Replace("\n", " "))
+		string text = d == null ? null : (d == m.ui_YESCANCEL ? d.uiLabel_YesCancel_desc.text : string.Join(" / ", new[] { m.ui_Corner_desc1.text, m.ui_Corner_desc2.text, m.ui_Corner_desc3.text, m.ui_Corner_desc4.text }).Replace("\n", " "))
 			+ " [" + d.uiLabel_Yes.text + " | " + d.uiLabel_No.text + "]";
 		_dialog = Changed(_dialog, text, "dialog: ");
 		GameObject ad = GameScene.Named["HardcodeAd"];

@@ -2556,6 +2556,7 @@ public class GameController : MonoBehaviour
     private void removeListener()
     {
         PurchaseController.OnMoneyReceived -= onIAPMoneyReceived;
+        PlayerController.PlayerEvent -= playerEvent;
         PurchaseController.OnGemReceived -= onIAPGemReceived;
         RoadController.OnThemeChangeCompleted -= onThemeChangeCompleted;
         DailyBonusController.OnFinishGetBonusGift -= onFinishGetBonusGift;

@@ -335,17 +335,7 @@ public class PlayerController : MonoBehaviour
 
 	private void raise(playerEventType t)
 	{
-		if (PlayerEvent == null) return;
-		foreach (PlayerEventHandler h in PlayerEvent.GetInvocationList())
-		{
-			// a handler left by an object destroyed with an earlier scene is dropped
-			if (h.Target is UnityEngine.Object && !(UnityEngine.Object)h.Target)
-			{
-				PlayerEvent -= h;
-				continue;
-			}
-			h(t, this);
-		}
+		if (PlayerEvent != null) PlayerEvent(t, this);
 	}
 
 	private void onInput(InputController.inputAction action)

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using Muneris.VirtualStore;
 using Xunit;
+using static TestGame;
 using State = GameController.gameState;
 using Gui = GuiEvents.GuiEventType;
 
@@ -9,17 +10,6 @@ using Gui = GuiEvents.GuiEventType;
 public class MenuJobsTests
 {
 	internal static GameController Game { get { return GameScene.Game; } }
-
-	// Frames until done or the time is up.
-	internal static void Until(Func<bool> done, float seconds = 60f)
-	{
-		float end = Time.time + seconds;
-		while (!done() && Time.time < end) EngineHost.Frame();
-	}
-
-	internal static void Key(KeyCode k) { Input.QueueKeyDown(k); EngineHost.Frame(); }
-
-	internal static void Click(string name) { GameScene.Find(name).SendMessage("OnClick"); EngineHost.Frame(); }
 
 	// Armour carries the runner past obstacles until it holds coins, whatever the road; then the next one ends the run.
 	internal static void RunWithCoinsToGameOver(Action start)

@@ -64,10 +64,10 @@ public class MenuRulesTests
 		PlayerData.setCharacterUnlocked("lizard", true);
 		int reward = GameScene.Setting.getMissionReward(Missions.Char2).coinQuantity;
 		TestGame.Gui(Gui.TapToStart);
-		MenuJobsTests.Until(() => GameScene.State == State.playing);
+		TestGame.Until(() => GameScene.State == State.playing);
 		Assert.Equal(!atFinish, PlayerData.getMission(Missions.Char2));
 		Assert.Equal(atFinish ? 0 : reward, PlayerData.currency);
-		MenuJobsTests.Until(() => GameScene.State == State.gameOver, 90f);
+		TestGame.Until(() => GameScene.State == State.gameOver, 90f);
 		Assert.True(PlayerData.getMission(Missions.Char2));
 		Assert.Equal(reward + GameScene.Game.currentCoins, PlayerData.currency);
 		TestGame.NoScriptErrors();
@@ -120,7 +120,7 @@ public class MenuRulesTests
 	public void DailyStamp_DueOnlyOnceTheRoadTutorialIsDone()
 	{
 		TestGame.Start("DailyStamp");
-		MenuJobsTests.Click("DebugAddDay");
+		TestGame.Click("DebugAddDay");
 		EngineHost.Run(1f);
 		Assert.Equal(State.startMenu, GameScene.State);
 
@@ -129,7 +129,7 @@ public class MenuRulesTests
 		EngineHost.Run(1.5f);
 		TestGame.Gui(Gui.Pause);
 		TestGame.Gui(Gui.MainMenu);
-		MenuJobsTests.Click("DebugAddDay");
+		TestGame.Click("DebugAddDay");
 		EngineHost.Run(1f);
 		Assert.Equal(State.dailyBonus, GameScene.State);
 	}

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Xunit;
+using static TestGame;
 
 // Playing a run through the scene: the runner, its road and what the player does.
 static class RunDriver
@@ -28,16 +29,6 @@ static class RunDriver
 		Assert.True(Until(() => State == GameController.gameState.playing, 3f));
 	}
 
-	public static bool Until(Func<bool> done, float seconds)
-	{
-		float end = Time.time + seconds;
-		while (!done())
-		{
-			if (Time.time >= end) return false;
-			EngineHost.Frame();
-		}
-		return true;
-	}
 
 	// Runs until the runner is at this road position (cell index + progress) or stopped.
 	public static void Reach(float at) { Until(() => At >= at || Dead, 60f); }
@@ -51,7 +42,6 @@ static class RunDriver
 		}
 	}
 
-	public static void Key(KeyCode key) { Input.QueueKeyDown(key); EngineHost.Frame(); }
 
 	public static void Press(string button) { GameScene.Find(button).SendMessage("OnPress", true); EngineHost.Frame(); }
 
@@ -121,7 +111,7 @@ public class RunJobsTests
 		TestGame.Gui(GuiEvents.GuiEventType.TapToStart);
 		Assert.Equal(GameController.gameState.opening, RunDriver.State);
 		Assert.Equal(1, PlayerData.energy);
-		Assert.True(RunDriver.Until(() => RunDriver.State == GameController.gameState.playing, 2f));
+		Assert.True(TestGame.Until(() => RunDriver.State == GameController.gameState.playing, 2f));
 		Assert.Equal(UIViewType.InGame, GameScene.Menu.currentView);
 		TestGame.NoScriptErrors();
 	}
@@ -144,7 +134,7 @@ public class RunJobsTests
 
 		RoadCell jump = RunDriver.JumpNext();
 		Assert.Equal(1, RoadTutorialController.LatestTutorialTriggered);
-		Assert.True(RunDriver.Until(() => chaser.currentAction == ChaserController.chaserAction.jumping, 1f));
+		Assert.True(TestGame.Until(() => chaser.currentAction == ChaserController.chaserAction.jumping, 1f));
 		Assert.Equal(jump, chaser.currentCell);
 		TestGame.NoScriptErrors();
 	}
@@ -162,8 +152,8 @@ public class RunJobsTests
 		RoadCell jump = RunDriver.Next(RoadCell.cellType.I_Tile_Jump);
 		RunDriver.Reach(jump.index - .25f);
 		if (pad) RunDriver.Press("InputBtnUp");
-		else RunDriver.Key(KeyCode.UpArrow);
-		RunDriver.Until(() => RunDriver.At > jump.index + 1f || RunDriver.State != GameController.gameState.playing, 5f);
+		else TestGame.Key(KeyCode.UpArrow);
+		TestGame.Until(() => RunDriver.At > jump.index + 1f || RunDriver.State != GameController.gameState.playing, 5f);
 		if (survives) Assert.Equal(GameController.gameState.playing, RunDriver.State);
 		else
 		{
@@ -181,7 +171,7 @@ public class RunJobsTests
 		RunDriver.Start("job5");
 		G.comboBonusRequirement = new[] { 0, 4, 8, 12 };
 		RunDriver.Play();
-		RunDriver.Until(() => G.currentCoins >= 4, 8f);
+		TestGame.Until(() => G.currentCoins >= 4, 8f);
 		Assert.Equal(1, G.starSegmentLevel);
 		Assert.True(GameScene.Find("StarTop").activeSelf);
 		EngineHost.Frame();
@@ -200,9 +190,9 @@ public class RunJobsTests
 		PowerupsController mega = RunDriver.Put(PowerupsController.PowerupType.MegaCoin, 2);
 		PowerupsController boost = RunDriver.Put(PowerupsController.PowerupType.Boost, 3);
 		int coins = 0;
-		Assert.True(RunDriver.Until(() => { if (mega) coins = G.currentCoins; return !mega; }, 3f));
+		Assert.True(TestGame.Until(() => { if (mega) coins = G.currentCoins; return !mega; }, 3f));
 		Assert.Equal(coins + 100, G.currentCoins);
-		Assert.True(RunDriver.Until(() => !boost, 3f));
+		Assert.True(TestGame.Until(() => !boost, 3f));
 		Assert.True(P.isBoosting && G.puBoost.gameObject.activeSelf);
 		EngineHost.Run(4.8f);
 		Assert.True(P.isBoosting);
@@ -224,7 +214,7 @@ public class RunJobsTests
 		Assert.True(GameScene.Find("Ahead1000Button").activeSelf && GameScene.Find("ResurrectButton").activeSelf);
 		Assert.True(P.helmet.activeSelf && P.shield.activeSelf && P.boots.activeSelf);
 		G.boost1000();
-		Assert.True(RunDriver.Until(() => !P.isBoosting, 15f));
+		Assert.True(TestGame.Until(() => !P.isBoosting, 15f));
 		Assert.True(P.distanceTravelled >= 1000 && !RunDriver.Dead);
 		Assert.Equal(0, PlayerData.utilsAhead1000);
 		Assert.False(GameScene.Find("Ahead1000Button").activeSelf);
@@ -232,7 +222,7 @@ public class RunJobsTests
 		G.resurrect();
 		Assert.Equal(0, PlayerData.utilsResurrect);
 		Assert.True(P.wings.activeSelf);
-		Assert.True(RunDriver.Until(() => RunDriver.State != GameController.gameState.playing, 60f));
+		Assert.True(TestGame.Until(() => RunDriver.State != GameController.gameState.playing, 60f));
 		Assert.False(P.wings.activeSelf || P.shield.activeSelf || P.boots.activeSelf);
 		Assert.Equal(0f, G.HealthShield + G.HealthBoots);
 		TestGame.NoScriptErrors();
@@ -253,8 +243,8 @@ public class RunJobsTests
 		float stamina = G._CurrentStamina;
 		Assert.InRange(stamina, 99.9f - (Time.time - start), 100.1f - (Time.time - start));
 		Assert.Equal(1, G.starSegmentLevel);
-		RunDriver.Key(KeyCode.UpArrow);
-		RunDriver.Until(() => P.currentAction != PlayerController.playerAction.jumping, 1f);
+		TestGame.Key(KeyCode.UpArrow);
+		TestGame.Until(() => P.currentAction != PlayerController.playerAction.jumping, 1f);
 		EngineHost.Frame();
 		Assert.Equal(1, G.numStumbles);
 		Assert.InRange(stamina - G._CurrentStamina, 10f, 11f);
@@ -262,8 +252,8 @@ public class RunJobsTests
 		Assert.False(GameScene.Find("StaminaAlert").activeSelf);
 
 		GlobalSettings.GetInstance().staminaDrainPerSecond = 60f;
-		Assert.True(RunDriver.Until(() => GameScene.Find("StaminaAlert").activeSelf, 1.5f));
-		Assert.True(RunDriver.Until(() => RunDriver.State != GameController.gameState.playing, 2f));
+		Assert.True(TestGame.Until(() => GameScene.Find("StaminaAlert").activeSelf, 1.5f));
+		Assert.True(TestGame.Until(() => RunDriver.State != GameController.gameState.playing, 2f));
 		Assert.Equal(PlayerController.playerCollisionResult.noStamina, P.deathReason);
 		TestGame.NoScriptErrors();
 	}

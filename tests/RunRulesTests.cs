@@ -183,7 +183,7 @@ public class RunRulesTests
 		RunDriver.Start("rule-theme-title");
 		GlobalSettings.GetInstance().numCellsToSwitchTheme = 6;
 		RunDriver.Play();
-		Assert.True(RunDriver.Until(() => RunDriver.G.uiLabel_ThemeName.text == "Forest", 10f));
+		Assert.True(TestGame.Until(() => RunDriver.G.uiLabel_ThemeName.text == "Forest", 10f));
 		Assert.True(RunDriver.G.isShowingMap);
 		EngineHost.Run(3.1f);
 		Assert.Equal(string.Empty, RunDriver.G.uiLabel_ThemeName.text);

@@ -10,12 +10,6 @@ using G = GuiEvents.GuiEventType;
 // Jobs 19-27: ads, analytics, Play games, Facebook, saves, audio, UI, labels, components.
 public class ServiceJobsTests
 {
-	static void RunUntil(Func<bool> done, float maxSeconds)
-	{
-		for (float t = 0; t < maxSeconds && !done(); t += EngineHost.FrameStep) EngineHost.Frame();
-		Assert.True(done());
-	}
-
 	static bool Sent(string name) { return AppEvents.Reported.Any(e => e.Name == name); }
 
 	[Fact]
@@ -26,7 +20,7 @@ public class ServiceJobsTests
 		PlayerData.currency = 1000;
 		DailyBonusController.instance.bonusCoins = Enumerable.Repeat(777, 12).ToArray();
 		TestGame.Gui(G.TapToStart);
-		RunUntil(() => GameScene.State == GameController.gameState.askForContinue, 60f);
+		Assert.True(TestGame.Until(() => GameScene.State == GameController.gameState.askForContinue, 60f));
 		TestGame.Gui(G.GameOver);
 		Assert.True(g.earnCoinButton.GetComponent<SpriteRenderer>().enabled);
 
@@ -104,7 +98,7 @@ public class ServiceJobsTests
 	{
 		TestGame.Start("job23");
 		TestGame.Gui(G.TapToStart);
-		RunUntil(() => GameScene.State == GameController.gameState.gameOver, 60f);
+		Assert.True(TestGame.Until(() => GameScene.State == GameController.gameState.gameOver, 60f));
 		int best = PlayerData.highestScore;
 		Assert.True(best > 0);
 		PlayerData.currency = 123457;

@@ -42,6 +42,22 @@ public static class TestGame
 		EngineHost.Run(0.5f);
 	}
 
+	// Frames until done; false when the time ran out first.
+	public static bool Until(Func<bool> done, float seconds = 60f)
+	{
+		float end = Time.time + seconds;
+		while (!done())
+		{
+			if (Time.time >= end) return false;
+			EngineHost.Frame();
+		}
+		return true;
+	}
+
+	public static void Key(KeyCode key) { Input.QueueKeyDown(key); EngineHost.Frame(); }
+
+	public static void Click(string name) { GameScene.Find(name).SendMessage("OnClick"); EngineHost.Frame(); }
+
 	// What a menu button does.
 	public static void Gui(GuiEvents.GuiEventType e) { GameScene.Game.guiEvent(e); EngineHost.Frame(); }
 

@@ -34,6 +34,9 @@ public static class GameScene
 
 	public static void Build()
 	{
+		// statics that a new process would start with
+		GameController.currentGameMode = GameMode.Normal;
+		MunerisCallback.watchedVideoAd = MunerisCallback.continuedByVideo = false;
 		Named.Clear();
 		Root = new GameObject("Scene");
 		Root.SetActive(false);
@@ -224,7 +227,6 @@ public static class GameScene
 		{
 			dailyBonusDebug d = New<dailyBonusDebug>(debugNames[i]);
 			d.dbc = dbc;
-			d.gameController = Game;
 			d.ddb = (dailyBonusDebug.debugdb)i;
 		}
 
@@ -280,7 +282,6 @@ public static class GameScene
 		ResumeCountdownController rcc = cont.AddComponent<ResumeCountdownController>();
 		rcc.startSeconds = 5;
 		rcc.countDownLabel = New<UILabel>("CountDownLabel", cont.transform);
-		rcc.countDownTweens = new UITweener[] { Tw<TweenScale>(rcc.countDownLabel.gameObject, 1f) };
 		Game.buttonContinue = Obj("ButtonContinueVideo", cont.transform);
 		Game.buttonContinueCoins = Obj("ButtonContinueCoins", cont.transform);
 		Game.continueGoldLabel = New<UILabel>("ContinueGoldLabel", cont.transform);
@@ -290,6 +291,8 @@ public static class GameScene
 		// resume countdown after a pause: its view tween is the countdown
 		views[UIViewType.Resume].AddComponent<UISprite>();
 		Game.d_resumeTween = Tw<TweenColor>(views[UIViewType.Resume], 3f);
+		Game.d_resumeTween.eventReceiver = gameGo;
+		Game.d_resumeTween.callWhenFinished = "resumeCountDownFinished";
 
 		// black-out as a run starts: its tween ends the view
 		GameObject black = views[UIViewType.BlackOut];
@@ -323,7 +326,7 @@ public static class GameScene
 		GameObject chestOpen = Obj("ChestOpen", chest.transform);
 		Tw<TweenScale>(chestOpen, 0.6f).to = new Vector3(1.3f, 1.3f, 1f);
 		dbc.uibt_Treasure = Btn(chestOpen, dbc.gameObject, "treasureFinishAnimation");
-		dbc.treasureAudio = chest.AddComponent<AudioSource>();
+		dbc.uibt_Treasure.resetOnPlay = true;
 		dbc.ps_smoke = New<ParticleSystem>("ChestSmoke", chest.transform);
 		dbc.uiLabel_IncreaseItem = New<UILabel>("BonusLabel", dbc.luckyDrawSet.transform);
 		Tw<TweenColor>(dbc.uiLabel_IncreaseItem.gameObject, 0.5f);
@@ -332,7 +335,6 @@ public static class GameScene
 		Tw<TweenScale>(dbc.go_GiftIcon, 0.4f);
 		dbc.uibt_GiftIcon = Btn(dbc.go_GiftIcon, null, null);
 		dbc.go_confirmButton = Obj("ConfirmWinPrize", dbc.luckyDrawSet.transform);
-		dbc.bonusGiftIconName = new[] { "UI_coin_l" };
 
 		// missions page, its row prefab
 		GameObject missionRow = Obj("MissionRow", _prefabs);
@@ -380,12 +382,16 @@ public static class GameScene
 		frc.facebookLoginBtn.AddComponent<AudioSource>();
 		frc.facebookLoginBtn.AddComponent<FacebookBtn>();
 
-		// featured page: one takeover image set
+		// featured page: a takeover image set for one ad, and one for two
 		GameObject feat = views[UIViewType.FeaturePage];
 		FeatureTakeOverImageSet ftis = feat.AddComponent<FeatureTakeOverImageSet>();
 		ftis.SetCount = 1;
 		ftis.Images = new List<UnityEngine.UI.Image> { New<UnityEngine.UI.Image>("TakeoverImage", feat.transform) };
 		ftis.TakeoverButtons = new List<GameObject> { Obj("TakeoverButton", feat.transform) };
+		FeatureTakeOverImageSet ftis2 = New<FeatureTakeOverImageSet>("TakeoverSet2", feat.transform);
+		ftis2.SetCount = 2;
+		ftis2.Images = new List<UnityEngine.UI.Image> { New<UnityEngine.UI.Image>("TakeoverImage2_1", ftis2.transform), New<UnityEngine.UI.Image>("TakeoverImage2_2", ftis2.transform) };
+		ftis2.TakeoverButtons = new List<GameObject> { Obj("TakeoverButton2_1", ftis2.transform), Obj("TakeoverButton2_2", ftis2.transform) };
 
 		// decoration with material tweens and repeated animations
 		GameObject sign = Obj("ThemeSign");
@@ -411,13 +417,14 @@ public static class GameScene
 			New<UIEnable>((string)shown[i + 1], views[(UIViewType)shown[i]].transform).property = (UIPropertyType)shown[i + 2];
 
 		// every remaining widget field gets a fresh object named after it
-		foreach (Component c in new Component[] { Game, Menu, dbc, sb, rcc, mvc, frc, evc, shop, ftis, Menu.ui_YESCANCEL, Menu.ui_YESCANCEL_big })
+		foreach (Component c in new Component[] { Game, Menu, dbc, sb, rcc, mvc, frc, evc, shop, ftis, ftis2, Menu.ui_YESCANCEL, Menu.ui_YESCANCEL_big })
 			Fill(c);
 		foreach (KeyValuePair<UIViewType, GameObject> v in views) v.Value.AddComponent<UIViewComponent>().viewType = v.Key;
 		views[UIViewType.BlackOut].GetComponent<UIViewComponent>().tween = blackTween;
 		views[UIViewType.DailyBonus].GetComponent<UIViewComponent>().tween = dailyTween;
 		views[UIViewType.Resume].GetComponent<UIViewComponent>().tween = Game.d_resumeTween;
 		Root.SetActive(true);
+		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
 	}
 
 	// ---- helpers ----
@@ -509,7 +516,7 @@ public static class GameScene
 
 	static void AnimClips(Animation a, params string[] names)
 	{
-		foreach (string n in names) a.AddClip(new AnimationClip(n, 1f), n);
+		foreach (string n in names) a.AddClip(new AnimationClip(n, 1f, n.StartsWith("run_") || n.StartsWith("standby_") ? WrapMode.Loop : WrapMode.Default), n);
 		a.clip = a[names[0]].clip;
 	}
 

@@ -36,6 +36,7 @@ static class Program
 		}
 		if (Application.quitRequested) Out("the game quit");
 		EngineHost.ApplicationQuit();
+		Reported();
 		Out("quit");
 	}
 
@@ -79,6 +80,8 @@ static class Program
 		if (label != null) s += ", text \"" + label.text + "\"" + (label.font != null ? ", font " + label.font.name : "");
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null) s += ", sprite " + sprite.spriteName;
+		UnityEngine.UI.Image image = go.GetComponent<UnityEngine.UI.Image>();
+		if (image != null) s += ", image " + (image.sprite != null ? image.sprite.name : "-");
 		UIWidget widget = go.GetComponent<UIWidget>();
 		if (widget != null) s += ", colour " + widget.color;
 		AudioSource source = go.GetComponent<AudioSource>();
@@ -177,6 +180,20 @@ static class Program
 				}
 				Step();
 				break;
+			case "ranking":
+				foreach (UnityEngine.Object o in UnityEngine.Object.FindObjectsOfType(typeof(FacebookBtnInfo)))
+				{
+					FacebookBtnInfo r = (FacebookBtnInfo)o;
+					Out(r.uiLabel_Rank.text + ". " + r.uiLabel_UserName.text + " " + r.uiLabel_Score.text);
+				}
+				Step();
+				break;
+			case "pausemode":
+				int mode;
+				if (int.TryParse(arg, out mode)) GameController.d_setPauseMode(mode);
+				else Out("pausemode 1 (resume at once) | 2 (after a countdown)");
+				Step();
+				break;
 			case "close": MenuController.ClosePopUp(); Step(); break;
 			case "pause": EngineHost.ApplicationFocus(false); EngineHost.ApplicationPause(true); Step(); break;
 			case "resume": EngineHost.ApplicationPause(false); EngineHost.ApplicationFocus(true); Step(); break;
@@ -186,11 +203,11 @@ static class Program
 				else Out("control Swipe|Button|Tilt");
 				Step();
 				break;
-			case "restart": EngineHost.ApplicationQuit(); Start(); break;
+			case "restart": EngineHost.ApplicationQuit(); Reported(); Start(); break;
 			case "quit": return false;
 			case "help":
-				Out("left right up down back tap | swipe <dir> | gui <GuiEventType> | click <object> | send <object> <method> [arg ...] | wait <s> | show [object] | missions"
-					+ " | close (popup) | pause | resume | control Swipe|Button|Tilt | restart | quit");
+				Out("left right up down back tap | swipe <dir> | gui <GuiEventType> | click <object> | send <object> <method> [arg ...] | wait <s> | show [object] | missions | ranking"
+					+ " | pausemode 1|2 | close (popup) | pause | resume | control Swipe|Button|Tilt | restart | quit");
 				Step();
 				break;
 			default: Out("unknown command: " + a[0] + " (help lists them)"); Step(); break;
@@ -292,12 +309,20 @@ static class Program
 		_dialog = Changed(_dialog, text, "dialog: ");
 		GameObject ad = GameScene.Named["HardcodeAd"];
 		_ad = Changed(_ad, ad.activeSelf ? ad.GetComponentInChildren<UISprite>().spriteName : null, "hard-coded ad: ");
+		Reported();
+		DailyBonusController b = DailyBonusController.instance;
+		_bonus = Changed(_bonus, b && b.uiLabel_IncreaseItem.enabled && b.uiLabel_IncreaseItem.text.Length > 0 ? b.uiLabel_IncreaseItem.text : null, "lucky draw prize: ");
+	}
+
+	/// <summary>
+	/// The analytics events reported since the last call.
+	/// </summary>
+	static void Reported()
+	{
 		List<Muneris.AppEvent.AppEvents.ReportedEvent> sent = Muneris.AppEvent.AppEvents.Reported;
 		if (sent.Count < _reported) _reported = 0;
 		for (; _reported < sent.Count; _reported++)
 			Out("muneris event: " + sent[_reported].Name + (Muneris.Takeover.Takeovers.CheckAvailability(sent[_reported].Name) != null ? " (takeover shown)" : ""));
-		DailyBonusController b = DailyBonusController.instance;
-		_bonus = Changed(_bonus, b && b.uiLabel_IncreaseItem.enabled && b.uiLabel_IncreaseItem.text.Length > 0 ? b.uiLabel_IncreaseItem.text : null, "lucky draw prize: ");
 	}
 
 	static string Changed(string old, string now, string prefix)

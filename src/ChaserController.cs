@@ -12,8 +12,6 @@ public class ChaserController : MonoBehaviour
 	public RoadCell currentCell;
 	public float cellProgress;
 
-	private const float jumpTime = .7f;
-	private const float slideTime = .8f;
 	private const float lagNormal = .6f;
 	private const float lagClose = .3f;
 	private const float lagBoost = 2.5f;
@@ -25,7 +23,6 @@ public class ChaserController : MonoBehaviour
 
 	void Awake()
 	{
-		if (animation == null) gameObject.AddComponent<Animation>();
 		PlayerController.PlayerEvent += onPlayerEvent;
 	}
 
@@ -70,8 +67,8 @@ public class ChaserController : MonoBehaviour
 		}
 		follow(p);
 		PlayerController.playerCollisionResult r = currentCell.cellCollider.getCollisionResult(this);
-		if (r == PlayerController.playerCollisionResult.noDuck) act(chaserAction.sliding, slideTime, "slide_0");
-		else if (r != PlayerController.playerCollisionResult.none) act(chaserAction.jumping, jumpTime, "jump_0");
+		if (r == PlayerController.playerCollisionResult.noDuck) act(chaserAction.sliding, PlayerController.slideTime, "slide_0");
+		else if (r != PlayerController.playerCollisionResult.none) act(chaserAction.jumping, PlayerController.jumpTime, "jump_0");
 	}
 
 	private void act(chaserAction a, float time, string clipName)
@@ -89,7 +86,7 @@ public class ChaserController : MonoBehaviour
 		currentCell = c != null ? c : p.currentCell;
 		cellProgress = c != null ? at - i : 0f;
 		Vector3 pos = currentCell.worldPosition(cellProgress, 0f);
-		if (currentAction == chaserAction.jumping) pos.y += Mathf.Sin(Mathf.PI * (1f - _actionTime / jumpTime)) * 1.2f;
+		if (currentAction == chaserAction.jumping) pos.y += Mathf.Sin(Mathf.PI * (1f - _actionTime / PlayerController.jumpTime)) * 1.2f;
 		transform.position = pos;
 	}
 }

@@ -101,11 +101,6 @@ public class FBLeaderboardController : MonoBehaviour, IMunerisCallback, IFaceboo
 			_afterAction = AfterTokenFetchAction.None;
 	}
 
-	public void OnFacebookLogout(FacebookSessionException exception)
-	{
-		_playerID = null;
-	}
-
 	public void OnFacebookApiRespond(Hashtable graphObject, Hashtable cargo, FacebookApiException exception)
 	{
 		string path = cargo == null ? null : cargo[CargoKey] as string;

@@ -2339,6 +2339,11 @@ public class GameController : MonoBehaviour
         continueGame();
     }
 
+    // the Resume view's countdown tween calls this when it ends
+    void resumeCountDownFinished() {
+        guiEvent(GuiEvents.GuiEventType.Unpause);
+    }
+
     public void continueGame() {
         _continuousTimes++;
         _CurrentStamina = GlobalSettings.GetInstance().staminaPerGame;

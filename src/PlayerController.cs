@@ -3,9 +3,10 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 
 // Scene: each prefab in GameController.characters is an object with PlayerController
-// (playerCharacter set; an Animation and AudioSource are added when missing; helmet/shield/boots/
-// wings objects optional). Only the copy that GameController made its playerController runs. Also
-// needed: RoadController, InputController, GlobalSettings and GameController.chaserController.
+// (playerCharacter, clipStandby and clipsRun set; helmet/shield/boots/wings objects optional), an
+// Animation holding its clips and an AudioSource. Only the copy that GameController made its
+// playerController runs. Also needed: RoadController, InputController, GlobalSettings and
+// GameController.chaserController.
 public class PlayerController : MonoBehaviour
 {
 	public enum playerAction { running, jumping, sliding, dying, dead }
@@ -40,9 +41,9 @@ public class PlayerController : MonoBehaviour
 	public float playerSpeed;
 	public int distanceTravelled;
 
-	// times in simulated seconds, speeds in cells per second; lanes at -0.5, 0, 0.5 of tilt
-	private const float jumpTime = .7f;
-	private const float slideTime = .8f;
+	// times in seconds, speeds in cells per second; lanes at -0.5, 0, 0.5 of tilt
+	public const float jumpTime = .7f;
+	public const float slideTime = .8f;
 	private const float dyingTime = 1f;
 	private const float stumbleTime = .6f;
 	private const float laneWidth = .5f;
@@ -72,21 +73,6 @@ public class PlayerController : MonoBehaviour
 	public bool isBoosting { get { return _boostTime > 0 || _aheadTarget > 0; } }
 
 	private bool isRunner { get { return gameController != null && gameController.playerController == this; } }
-
-	void Awake()
-	{
-		if (animation == null) gameObject.AddComponent<Animation>();
-		if (audio == null) gameObject.AddComponent<AudioSource>();
-		if (clipStandby == null) clipStandby = namedClip("standby_0");
-		if (clipsRun == null || clipsRun.Length == 0) clipsRun = new AnimationClip[] { namedClip("run_0") };
-	}
-
-	private static AnimationClip namedClip(string clipName)
-	{
-		AnimationClip c = new AnimationClip();
-		c.name = clipName;
-		return c;
-	}
 
 	void OnEnable()
 	{

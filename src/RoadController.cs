@@ -4,7 +4,7 @@ using UnityEngine;
 using Random = UnityEngine.Random;
 
 // Scene: one object with RoadController and its roadThemes (at least one: themeName, BGM music
-// name, backGroundColor). Cells, their CellColliders, coins and power-ups are made here in code,
+// name, backGroundColor). Cells, their CellColliders, coins and power-ups are made here at run time,
 // starting at this object's position and heading north.
 public class RoadController : MonoBehaviour
 {
@@ -238,7 +238,7 @@ public class RoadController : MonoBehaviour
 				break;
 			case RoadCell.cellType.I_Tile_Half_L:
 			case RoadCell.cellType.I_Tile_Half_R:
-				lean1(c, .15f, .85f, .15f);
+				lean1(c, .15f, .85f, .35f);
 				break;
 			case RoadCell.cellType.I_Tile_Half_Front_L:
 			case RoadCell.cellType.I_Tile_Half_Front_R:
@@ -246,13 +246,13 @@ public class RoadController : MonoBehaviour
 				c.lean2Active = true;
 				c.lean2Start = .8f;
 				c.lean2End = 1f;
-				c.lean2Left = -.15f;
+				c.lean2Left = -.35f;
 				c.lean2Right = 1.5f;
-				c.lean2EdgeWidth = .1f;
+				c.lean2EdgeWidth = .15f;
 				break;
 			case RoadCell.cellType.I_Tile_Half_Rear_L:
 			case RoadCell.cellType.I_Tile_Half_Rear_R:
-				lean1(c, .55f, .85f, .15f);
+				lean1(c, .55f, .85f, .35f);
 				break;
 			case RoadCell.cellType.I_Tile_Half_Wide_L:
 			case RoadCell.cellType.I_Tile_Half_Wide_R:
@@ -273,7 +273,6 @@ public class RoadController : MonoBehaviour
 		c.jumpSplat = start + .15f;
 		c.jumpStumble = start + .25f;
 		c.jumpEnd = start + .3f;
-		c.splatSound = "splat";
 	}
 
 	private static void lean1(CellCollider c, float start, float end, float right)
@@ -283,7 +282,7 @@ public class RoadController : MonoBehaviour
 		c.lean1End = end;
 		c.lean1Left = -1.5f;
 		c.lean1Right = right;
-		c.lean1EdgeWidth = .1f;
+		c.lean1EdgeWidth = .15f;
 	}
 
 	private void addCoins(RoadCell cell, float lane)

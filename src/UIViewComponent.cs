@@ -4,8 +4,8 @@ using UnityEngine;
 
 /// <summary>
 /// Sits on the root of one view. The view comes on when MenuController makes its type the current
-/// view or pushes it on the view stack, and goes off when neither holds it any more. The handlers
-/// are static, so the view keeps listening while inactive.
+/// view or pushes it on the view stack, and goes off when neither holds it any more. It listens to
+/// MenuController's events from Awake to OnDestroy, so an inactive view still hears them.
 /// </summary>
 public class UIViewComponent : MonoBehaviour
 {

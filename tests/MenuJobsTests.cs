@@ -67,13 +67,13 @@ public class MenuJobsTests
 		Assert.Equal(State.pauseMenu, GameScene.State);
 		TestGame.Gui(Gui.Resume);
 
-		Game.hasResumeCountdown = true;
+		// with the countdown on, play goes on when the Resume view's countdown ends
+		GameController.d_setPauseMode(2);
 		TestGame.Gui(Gui.Pause);
 		TestGame.Gui(Gui.Resume);
 		Assert.Equal(State.resumeCountDown, GameScene.State);
 		Assert.Equal(UIViewType.Resume, GameScene.Menu.currentView);
-		TestGame.Gui(Gui.Unpause);
-		Assert.Equal(State.playing, GameScene.State);
+		Assert.True(TestGame.Until(() => GameScene.State == State.playing, 1f));
 
 		// restart from the pause menu saves the run's stats and shows the game-over page
 		TestGame.Gui(Gui.Pause);
@@ -86,6 +86,8 @@ public class MenuJobsTests
 		Key(KeyCode.Escape);
 		Assert.True(MenuController.isShowingYesCancelDialog);
 		Assert.Equal("Quit the game?", GameScene.Menu.ui_YESCANCEL.uiLabel_YesCancel_desc.text);
+		TestGame.Gui(Gui.Options); // menu buttons do nothing under the dialog
+		Assert.Equal(State.startMenu, GameScene.State);
 		Click("YesCancelYes");
 		Assert.True(Application.quitRequested);
 		Key(KeyCode.Escape);
@@ -153,17 +155,20 @@ public class MenuJobsTests
 		TestGame.Gui(Gui.TapToStart);
 		Assert.Equal(4, PlayerData.energy);
 		Assert.Equal(4, Array.FindAll(icons, o => o.activeSelf).Length);
-		EnergyController.GetInstance().rechargeSec = 5f;
-		EngineHost.Run(6f);
-		Assert.Equal(5, PlayerData.energy);
 
-		// a point charged while the game was closed is granted at the next start
+		// points charged while the game was closed are granted at the next start, and the part of a period already run is kept
 		TestGame.Gui(Gui.Pause);
 		TestGame.Gui(Gui.MainMenu);
-		TestGame.Gui(Gui.TapToStart);
-		PlayerData.energyChargeStartTime = TimeManager.GetCurrentDateTime().AddSeconds(-1100).ToString();
+		PlayerData.energy = 2;
+		PlayerData.energyChargeStartTime = TimeManager.GetCurrentDateTime().AddSeconds(-2400).ToString();
 		EngineHost.ApplicationQuit();
 		TestGame.Start("Energy", keepSave: true);
+		Assert.Equal(4, PlayerData.energy);
+		EnergyController charger = EnergyController.GetInstance();
+		Assert.InRange(charger.getChargeRemainingSeconds(), 837f, 840f);
+		// while the game runs, the next point comes once its period has passed (240 s of it are already run)
+		charger.rechargeSec = 200f;
+		EngineHost.Run(1.5f);
 		Assert.Equal(5, PlayerData.energy);
 
 		PlayerData.energy = 0;

@@ -7,29 +7,23 @@ using Missions = MissionsController.MissionList;
 // The rules under jobs 12-16: energy catch-up, lucky-draw tiers, mission unlock time, not-enough paths.
 public class MenuRulesTests
 {
-	// Points charged while away are granted at the start, and the part of a period already run is kept.
-	[Theory]
-	[InlineData(2400, 2, 4, 840)]
-	[InlineData(1000, 2, 2, 80)]
-	[InlineData(36000, 1, 5, -1)]
-	public void Energy_CatchUpAfterTimeAway(int awaySeconds, int before, int after, int secondsToNext)
+	// Points charged while away are granted at the start up to five (the catch-up itself: MenuJobsTests' energy job).
+	[Fact]
+	public void Energy_CatchUpStopsAtFive()
 	{
-		string name = "EnergyAway" + awaySeconds;
-		TestGame.Start(name);
-		PlayerData.energy = before;
-		PlayerData.energyChargeStartTime = TimeManager.GetCurrentDateTime().AddSeconds(-awaySeconds).ToString();
+		TestGame.Start("EnergyAway");
+		PlayerData.energy = 1;
+		PlayerData.energyChargeStartTime = TimeManager.GetCurrentDateTime().AddSeconds(-36000).ToString();
 		EngineHost.ApplicationQuit();
-		TestGame.Start(name, keepSave: true);
-		Assert.Equal(after, PlayerData.energy);
-		if (secondsToNext >= 0)
-			Assert.InRange(EnergyController.GetInstance().getChargeRemainingSeconds(), secondsToNext - 3f, secondsToNext);
+		TestGame.Start("EnergyAway", keepSave: true);
+		Assert.Equal(5, PlayerData.energy);
 	}
 
 	// Tier 2 until a video is watched, then tier 0, 1, 2; each tier samples its own chance table.
 	[Fact]
-	public void LuckyDraw_TierResetByVideoThenRises()
+	public void LuckyDraw_TierTwoUntilAVideoThenRises()
 	{
-		TestGame.Start("LuckyDrawTiers", settings: ("MUNERIS_CONFIG", "{\"takeovers\": [\"earncoinswithvideo\"]}"));
+		TestGame.Start("LuckyDrawTiers");
 		DailyBonusController draw = DailyBonusController.instance;
 		draw.bonusCoins = new[] { 100 };
 		draw.bonusCoinChances = new[] { 1f };
@@ -46,34 +40,32 @@ public class MenuRulesTests
 			return PlayerData.currency;
 		};
 		Assert.Equal(350, prize());
-		TestGame.Gui(Gui.EarnCoins);
-		Assert.Equal(100, prize());
+		MunerisCallback.watchedVideoAd = true;
+		prize(); // tier 0 after the video: ServiceJobsTests' job 19
 		Assert.Equal(250, prize());
 		Assert.Equal(350, prize());
 		TestGame.NoScriptErrors();
 	}
 
-	// Missions are saved and rewarded as they happen, or only when the run ends.
-	[Theory]
-	[InlineData(false)]
-	[InlineData(true)]
-	public void Missions_UnlockedNowOrAtFinish(bool atFinish)
+	// Missions unlocked at finish are saved and rewarded only when the run ends (unlocked now: MenuJobsTests' missions job).
+	[Fact]
+	public void Missions_UnlockedAtFinish()
 	{
-		TestGame.Start("MissionsAtFinish" + atFinish);
-		GlobalSettings.GetInstance().unlockMissionsAtFinish = atFinish;
+		TestGame.Start("MissionsAtFinish");
+		GlobalSettings.GetInstance().unlockMissionsAtFinish = true;
 		PlayerData.setCharacterUnlocked("lizard", true);
 		int reward = GameScene.Setting.getMissionReward(Missions.Char2).coinQuantity;
 		TestGame.Gui(Gui.TapToStart);
 		TestGame.Until(() => GameScene.State == State.playing);
-		Assert.Equal(!atFinish, PlayerData.getMission(Missions.Char2));
-		Assert.Equal(atFinish ? 0 : reward, PlayerData.currency);
+		Assert.False(PlayerData.getMission(Missions.Char2));
+		Assert.Equal(0, PlayerData.currency);
 		TestGame.Until(() => GameScene.State == State.gameOver, 90f);
 		Assert.True(PlayerData.getMission(Missions.Char2));
 		Assert.Equal(reward + GameScene.Game.currentCoins, PlayerData.currency);
 		TestGame.NoScriptErrors();
 	}
 
-	// Short of coins the not-enough-coins page opens; short of gems the not-enough-gems view; nothing is bought.
+	// Short of coins the not-enough-coins page opens; short of gems the not-enough-gems view; nothing is bought (the lucky draw: MenuJobsTests).
 	[Theory]
 	[InlineData("util", CurrencyType.Coin)]
 	[InlineData("util", CurrencyType.Gem)]
@@ -82,7 +74,6 @@ public class MenuRulesTests
 	[InlineData("upgrade", CurrencyType.Coin)]
 	[InlineData("upgrade", CurrencyType.Gem)]
 	[InlineData("energy", CurrencyType.Gem)]
-	[InlineData("draw", CurrencyType.Coin)]
 	[InlineData("button", CurrencyType.Coin)]
 	public void Purchase_NotEnoughCoinsOrGems(string item, CurrencyType currency)
 	{
@@ -96,7 +87,6 @@ public class MenuRulesTests
 			case "powerup": store.tryBuyPowerup(new PowerupMapping { type = PowerupsController.PowerupType.Magnet, level = magnet + 1, currency = currency, cost = cost }); break;
 			case "upgrade": Assert.False(store.tryBuyUpgrade(new UpgradeMapping { type = UpgradeBtnController.UtilityType.Helmet, level = 1, currency = currency, cost = cost })); break;
 			case "energy": Assert.False(store.tryBuyEnergy()); break;
-			case "draw": Assert.False(store.tryBuyWinPrize()); break;
 			case "button": GameScene.Game.guiEvent(Gui.NotEnoughCoins); break;
 		}
 		EngineHost.Frame();

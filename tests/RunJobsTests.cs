@@ -268,6 +268,8 @@ public class RunJobsTests
 		Assert.True(RunDriver.StopAt(RoadCell.cellType.I_Tile_Jump));
 		Assert.Equal(GameController.gameState.askForContinue, RunDriver.State);
 		Assert.True(G.buttonContinue.activeSelf && !G.buttonContinueCoins.activeSelf);
+		Assert.Equal("500", GameScene.Menu.GetProperty(UIPropertyType.string_ContinuePrice));
+		Assert.True(GameScene.Find("ContinueAvailable").activeSelf);
 		TestGame.Gui(GuiEvents.GuiEventType.VideoContinue);
 		Assert.Equal(GameController.gameState.playing, RunDriver.State);
 		Assert.Contains(Muneris.AppEvent.AppEvents.Reported, e => e.Name == "continuebyvideo");

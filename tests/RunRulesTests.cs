@@ -66,7 +66,8 @@ public class RunRulesTests
 	}
 
 	// Half tiles block one side (right-hand tiles mirror the left-hand data); a jump clears them
-	// except on rear half tiles; the front tile's second zone gives the lean failure.
+	// except on rear half tiles; the front tile's second zone gives the lean failure; a late lean,
+	// one frame's tilt short of the lane, brushes the inner edge and stumbles.
 	[Theory]
 	[InlineData(RoadCell.cellType.I_Tile_Half_L, .5f, -.5f, A.running, R.noJumpGap)]
 	[InlineData(RoadCell.cellType.I_Tile_Half_L, .5f, .5f, A.running, R.none)]
@@ -78,6 +79,8 @@ public class RunRulesTests
 	[InlineData(RoadCell.cellType.I_Tile_Half_Rear_R, .7f, .5f, A.jumping, R.none)]
 	[InlineData(RoadCell.cellType.I_Tile_Half_Front_L, .9f, .5f, A.running, R.noLean)]
 	[InlineData(RoadCell.cellType.I_Tile_Half_Front_L, .9f, .5f, A.jumping, R.none)]
+	[InlineData(RoadCell.cellType.I_Tile_Half_L, .5f, .27f, A.running, R.noLeanStumble)]
+	[InlineData(RoadCell.cellType.I_Tile_Half_Front_L, .9f, -.27f, A.running, R.noLeanStumble)]
 	public void CellCollider_LeanZonesMirroredAndJumpedOverExceptOnRearTiles(RoadCell.cellType type, float progress, float tilt, A action, R expected)
 	{
 		RunDriver.Start("rule-lean");
@@ -155,9 +158,8 @@ public class RunRulesTests
 		EngineHost.Frame();
 	}
 
-	// The continue prompt after a death: its price and whether it can be paid, per currency.
+	// The continue prompt after a death: its price and whether it can be paid, per currency (coins: RunJobsTests' job 9).
 	[Theory]
-	[InlineData(CurrencyType.Coin, 0, 500, true)]
 	[InlineData(CurrencyType.Gem, 1, 1, true)]
 	[InlineData(CurrencyType.Gem, 0, 1, false)]
 	[InlineData(CurrencyType.IAP, 5, 500, false)]

@@ -58,19 +58,19 @@ public class ServiceJobsTests
 	[Fact]
 	public void Job21_PlayGames_SignInUploadsAndMergesAchievements()
 	{
-		TestGame.Start("job21");
+		// Coin100 was earned on another device: the account keeps it
+		TestGame.Start("job21", settings: ("PLAY_GAMES_DATA", "{\"achievements\": [\"GPGS_ACHIEVEMENT_ID_COIN100\"]}"));
 		PlayerData.setMission(MissionsController.MissionList.Run500, true);
 		TestGame.Gui(G.GPGSLeaderboard);
 		EngineHost.Frame();
 		Assert.True(PlayGameServices.isSignedIn());
-		Assert.Contains(PlayGameServices.getAllAchievementMetadata(), a => a.achievementId == MissionsController.getGPGSMissionID(MissionsController.MissionList.Run500));
+		Assert.Contains("GPGS_ACHIEVEMENT_ID_RUN500", File.ReadAllText(Environment.GetEnvironmentVariable("PLAY_GAMES_DATA")));
+		Assert.True(PlayerData.getMission(MissionsController.MissionList.Coin100));
 		Assert.False(GameScene.Game.logInIcon.activeSelf);
 		Assert.True(GameScene.Game.leaderboardIcon.activeSelf);
 
-		// earned on another device: the mission button shows achievements and merges them down
-		PlayGameServices.unlockAchievement(MissionsController.getGPGSMissionID(MissionsController.MissionList.Coin100), false);
+		// signed in, the mission button shows the achievements instead of the missions page
 		TestGame.Gui(G.Mission);
-		Assert.True(PlayerData.getMission(MissionsController.MissionList.Coin100));
 		Assert.Equal(GameController.gameState.startMenu, GameScene.State);
 		TestGame.NoScriptErrors();
 	}
@@ -143,7 +143,7 @@ public class ServiceJobsTests
 	}
 
 	[Fact]
-	public void Job25_UI_ConsoleProperties_QuitDialog()
+	public void Job25_UI_ConsolePropertiesTurnAViewOn()
 	{
 		TestGame.Start("job25");
 		GameObject offers = GameScene.Find("OffersButton");
@@ -151,17 +151,7 @@ public class ServiceJobsTests
 		GameScene.Menu.gameObject.SendMessage("c_prop", "bool_HasMunerisOffers");
 		GameScene.Menu.gameObject.SendMessage("c_val", true);
 		Assert.True(offers.activeSelf);
-
-		Input.QueueKeyDown(KeyCode.Escape);
-		EngineHost.Frame();
-		Assert.True(MenuController.isShowingYesCancelDialog);
-		Assert.Equal("Quit the game?", GameScene.Menu.ui_YESCANCEL.uiLabel_YesCancel_desc.text);
-		TestGame.Gui(G.Options);
-		Assert.Equal(GameController.gameState.startMenu, GameScene.State);
-
-		GameScene.Find("YesCancelYes").SendMessage("OnClick");
-		EngineHost.Frame();
-		Assert.True(Application.quitRequested);
+		// the quit dialog is in MenuJobsTests.PauseResumeBackKeyAndQuitDialog, the view stack in ServiceRulesTests
 		TestGame.NoScriptErrors();
 	}
 

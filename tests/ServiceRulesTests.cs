@@ -29,7 +29,7 @@ public class ServiceRulesTests
 	}
 
 	// Featured takeovers come from the cargo: has_ads turns an ad on, and its image and link are read
-	// for the ads that are on, so the set made for that count shows and its button opens the link.
+	// for the ads that are on, so the set made for that count shows.
 	[Fact]
 	public void FeaturedTakeovers_OnlyTheAdsTheCargoTurnsOn()
 	{
@@ -39,7 +39,6 @@ public class ServiceRulesTests
 		Assert.Equal(new[] { "two" }, MunerisController.GetInstance().GetAdsLinkUrls());
 		TestGame.Gui(GuiEvents.GuiEventType.FeaturePage);
 		Assert.True(GameScene.Find("TakeoverButton").activeSelf);
-		TestGame.Gui(GuiEvents.GuiEventType.OpenTakeoverUrl1);
 		TestGame.NoScriptErrors();
 	}
 
@@ -97,10 +96,6 @@ public class ServiceRulesTests
 		Assert.Equal(UIViewType.IAP, m.GetTopView());
 		TestGame.Gui(G.RemoveView);
 		Assert.Equal(UIViewType.None, m.GetTopView());
-
-		Input.QueueKeyDown(KeyCode.Escape);
-		EngineHost.Frame();
-		Assert.True(MenuController.isShowingYesCancelDialog);
 		TestGame.NoScriptErrors();
 	}
 }

@@ -13,7 +13,7 @@ public static class TestGame
 	public static string PrefsFile(string name) { return Path.Combine(dir, name + ".prefs"); }
 
 	// A fresh save unless keepSave: then the scene restarts on the save that the last start left.
-	// settings: stand-in variable and its JSON (MUNERIS_CONFIG, FACEBOOK_DATA, HEYZAP_CONFIG).
+	// settings: stand-in variable and its JSON (MUNERIS_CONFIG, FACEBOOK_DATA, HEYZAP_CONFIG, PLAY_GAMES_DATA).
 	public static void Start(string name, bool keepSave = false, int seed = 1, params (string variable, string json)[] settings)
 	{
 		Directory.CreateDirectory(dir);
@@ -23,7 +23,7 @@ public static class TestGame
 			File.Delete(prefs);
 			File.Delete(prefs + ".installid");
 		}
-		foreach (string v in new[] { "MUNERIS_CONFIG", "FACEBOOK_DATA", "HEYZAP_CONFIG" })
+		foreach (string v in new[] { "MUNERIS_CONFIG", "FACEBOOK_DATA", "HEYZAP_CONFIG", "PLAY_GAMES_DATA" })
 			Environment.SetEnvironmentVariable(v, null);
 		foreach (var (variable, json) in settings)
 		{
@@ -34,11 +34,7 @@ public static class TestGame
 		Environment.SetEnvironmentVariable("GAME_PREFS_FILE", prefs);
 		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", seed.ToString());
 		EngineHost.Reset();
-		// statics that a new process would start with
-		GameController.currentGameMode = GameMode.Normal;
-		MunerisCallback.watchedVideoAd = MunerisCallback.continuedByVideo = false;
 		GameScene.Build();
-		RoadTutorialController.LatestTutorialTriggered = PlayerData.currentRoadTutorialProgress;
 		EngineHost.Run(0.5f);
 	}
 

@@ -1,12 +1,16 @@
 // Stand-in for the Google Play games plugin (PlayGameServices, GPGManager, GPG* types). Signed out
-// until authenticate(), which signs in locally; scores and achievements are kept in memory and the
+// until authenticate(), which signs in locally; the player's best scores and unlocked achievements
+// are kept, as the service keeps them on the account, in the JSON file that env PLAY_GAMES_DATA
+// names ({"scores": {"id": n}, "achievements": ["id"]}; in memory only without it), and the
 // leaderboard and achievement screens are printed as text.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json;
 using UnityEngine;
 
-public enum GPGLeaderboardTimeScope { Today = 1, ThisWeek = 2, AllTime = 3 }
+public enum GPGLeaderboardTimeScope { AllTime = 3 }
 
 public class GPGAchievementMetadata
 {
@@ -28,13 +32,28 @@ public static class GPGManager
 
 public static class PlayGameServices
 {
+	class Account
+	{
+		public Dictionary<string, long> scores = new Dictionary<string, long>();
+		public List<string> achievements = new List<string>();
+	}
+
+	static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
 	static string playerId;
-	static readonly Dictionary<string, long> scores = new Dictionary<string, long>();
-	static readonly List<string> unlocked = new List<string>();
+	static Account account = new Account();
+	static Dictionary<string, long> scores { get { return account.scores; } }
+	static List<string> unlocked { get { return account.achievements; } }
 
 	static PlayGameServices()
 	{
-		EngineHost.Resetting += () => { playerId = null; scores.Clear(); unlocked.Clear(); };
+		EngineHost.Resetting += () => { playerId = null; account = new Account(); };
+	}
+
+	static string file { get { return Environment.GetEnvironmentVariable("PLAY_GAMES_DATA"); } }
+
+	static void save()
+	{
+		if (!string.IsNullOrEmpty(file)) File.WriteAllText(file, JsonSerializer.Serialize(account, json));
 	}
 
 	public static bool isSignedIn() { return playerId != null; }
@@ -42,6 +61,7 @@ public static class PlayGameServices
 	public static void authenticate()
 	{
 		playerId = "local:" + Environment.UserName;
+		if (!string.IsNullOrEmpty(file) && File.Exists(file)) account = JsonSerializer.Deserialize<Account>(File.ReadAllText(file), json);
 		GPGManager.OnAuthenticated(playerId);
 	}
 
@@ -51,6 +71,7 @@ public static class PlayGameServices
 		if (!isSignedIn()) return;
 		long best;
 		if (!scores.TryGetValue(leaderboardId, out best) || score > best) scores[leaderboardId] = score;
+		save();
 	}
 
 	public static void showLeaderboard(string leaderboardId, GPGLeaderboardTimeScope timeScope)
@@ -70,6 +91,7 @@ public static class PlayGameServices
 	{
 		if (!isSignedIn() || unlocked.Contains(achievementId)) return;
 		unlocked.Add(achievementId);
+		save();
 		if (showsCompletionNotification) Console.Out.WriteLine("Achievement unlocked: " + achievementId);
 	}
 

@@ -5,13 +5,12 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum WrapMode { Default = 0, Once = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
+	public enum WrapMode { Default = 0, Once = 1, Loop = 2 }
 
 	public sealed class AnimationClip : Object
 	{
 		public float length = 1f;
 		public WrapMode wrapMode;
-		public AnimationClip() { }
 		public AnimationClip(string name, float length = 1f, WrapMode wrapMode = WrapMode.Default)
 		{ this.name = name; this.length = length; this.wrapMode = wrapMode; }
 	}

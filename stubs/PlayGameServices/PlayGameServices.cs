@@ -41,8 +41,6 @@ public static class PlayGameServices
 	static readonly JsonSerializerOptions json = new JsonSerializerOptions { IncludeFields = true };
 	static string playerId;
 	static Account account = new Account();
-	static Dictionary<string, long> scores { get { return account.scores; } }
-	static List<string> unlocked { get { return account.achievements; } }
 
 	static PlayGameServices()
 	{
@@ -70,7 +68,7 @@ public static class PlayGameServices
 	{
 		if (!isSignedIn()) return;
 		long best;
-		if (!scores.TryGetValue(leaderboardId, out best) || score > best) scores[leaderboardId] = score;
+		if (!account.scores.TryGetValue(leaderboardId, out best) || score > best) account.scores[leaderboardId] = score;
 		save();
 	}
 
@@ -78,25 +76,25 @@ public static class PlayGameServices
 	{
 		long best;
 		Console.Out.WriteLine("Leaderboard " + leaderboardId + " (" + timeScope + "): "
-			+ (isSignedIn() && scores.TryGetValue(leaderboardId, out best) ? playerId + " " + best : "no scores"));
+			+ (isSignedIn() && account.scores.TryGetValue(leaderboardId, out best) ? playerId + " " + best : "no scores"));
 	}
 
 	public static void showAchievements()
 	{
-		Console.Out.WriteLine("Achievements unlocked: " + unlocked.Count);
-		foreach (string id in unlocked) Console.Out.WriteLine("  " + id);
+		Console.Out.WriteLine("Achievements unlocked: " + account.achievements.Count);
+		foreach (string id in account.achievements) Console.Out.WriteLine("  " + id);
 	}
 
 	public static void unlockAchievement(string achievementId, bool showsCompletionNotification)
 	{
-		if (!isSignedIn() || unlocked.Contains(achievementId)) return;
-		unlocked.Add(achievementId);
+		if (!isSignedIn() || account.achievements.Contains(achievementId)) return;
+		account.achievements.Add(achievementId);
 		save();
 		if (showsCompletionNotification) Console.Out.WriteLine("Achievement unlocked: " + achievementId);
 	}
 
 	public static List<GPGAchievementMetadata> getAllAchievementMetadata()
 	{
-		return unlocked.Select(id => new GPGAchievementMetadata { achievementId = id, state = 0 }).ToList();
+		return account.achievements.Select(id => new GPGAchievementMetadata { achievementId = id, state = 0 }).ToList();
 	}
 }

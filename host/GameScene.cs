@@ -318,7 +318,7 @@ public static class GameScene
 		}
 		dbc.dailyVideoSet = Obj("DailyVideoSet", daily);
 		dbc.luckyDrawSet = Obj("LuckyDrawSet", daily);
-		GameObject chest = Obj("Chest", dbc.luckyDrawSet.transform);
+		GameObject chest = Obj("Chest", daily);
 		dbc.uiss_Treasure = chest.AddComponent<UISlicedSprite>();
 		dbc.chestTween = Tw<TweenScale>(chest, 0.8f);
 		dbc.chestTween.to = new Vector3(1.1f, 1.1f, 1f);

@@ -13,6 +13,11 @@ public class AddEnergyViewController : MonoBehaviour {
         ResetCounter(PlayerData.energy);
     }
 
+    void OnDestroy()
+    {
+        PlayerData.OnEnergyChanged -= ResetCounter;
+    }
+
     /// <summary>
     /// An energy value of 5 or more lights all slots, and 0 or less lights none.
     /// </summary>

@@ -38,6 +38,7 @@ public class CageController : MonoBehaviour {
 		GameController.OnGameStateChanged -= HandleGameControllerOnGameStateChanged;
 		
 		PlayerController.OnStartAnimation -= onPlayerStartedAnimation;
+		PlayerData.OnSoundVolumeChanged -= onSoundVolumeChanged;
 	}
 
 	void HandleGameControllerOnGameStateChanged (GameController.gameState arg1, GameController.gameState arg2)
@@ -76,7 +77,6 @@ public class CageController : MonoBehaviour {
 		audio_player.volume = volume = _globalAudioVolume = PlayerData.settingsSoundVolume;
 		audio.volume = volume;
 		
-		// Subscribed with no matching unsubscribe in OnDestroy.
 		PlayerData.OnSoundVolumeChanged += onSoundVolumeChanged;
 		StartCoroutine("startIdle");
 	}
@@ -174,6 +174,7 @@ public class CageController : MonoBehaviour {
 		int alternateIndex = Random.Range(0, ac_opening_standBy_alternate.Length);
 		if(_lastAlternateIndex >= alternateIndex)
 			alternateIndex -= 1;
+		_lastAlternateIndex = alternateIndex;
 		
 		if(alternateIndex == -1)
 		{				

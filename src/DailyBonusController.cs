@@ -174,8 +174,12 @@ public class DailyBonusController : MonoBehaviour
 
     void addStamp()
     {
-        // Pushes the next stamp time 88640 seconds ahead of the time manager's clock.
-        PlayerData.nextCollectStampTime = TimeManager.GetTargetDateTime(88640).ToString();
+        // Counts the stamp, shows it, and pushes the next stamp time a day (86400 seconds) ahead of
+        // the time manager's clock; the third stamp starts the collection bonus.
+        PlayerData.numCollectedStamp++;
+        PlayerData.nextCollectStampTime = TimeManager.GetTargetDateTime(86400).ToString();
+        initDailyBonusPage();
+        checkBonus();
     }
 
     private void checkBonus()
@@ -315,7 +319,9 @@ public class DailyBonusController : MonoBehaviour
 
     private void resetAll()
     {
-        PlayerData.numCollectedStamp = 0;
+        // A completed collection starts again; stamps short of three are kept.
+        if (PlayerData.numCollectedStamp >= 3)
+            PlayerData.numCollectedStamp = 0;
         _isPlayingGetBonusAnimation = false;
         uiLabel_IncreaseItem.text = string.Empty;
         theCoin.SetActive(false);

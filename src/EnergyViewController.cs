@@ -14,11 +14,14 @@ public class EnergyViewController : MonoBehaviour
 
     void Awake()
     {
-        // Subscribed with no matching unsubscribe, so the handler lives as long as PlayerData
-        // keeps it.
         PlayerData.OnEnergyChanged += setElements;
         _cachedEnergy = PlayerData.energy;
         setElements(_cachedEnergy);
+    }
+
+    void OnDestroy()
+    {
+        PlayerData.OnEnergyChanged -= setElements;
     }
 
     void setElements(int energy)

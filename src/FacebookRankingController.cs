@@ -196,6 +196,7 @@ public class FacebookRankingController : MonoBehaviour, IMunerisCallback, IFaceb
     {
         for (int i = _go_GenedBtn.Count - 1; i >= 0; i--)
         {           
+            Destroy(_go_GenedBtn[i].GetComponent<FacebookBtnInfo>().uiTexture_UserPic.material);
             Destroy(_go_GenedBtn[i]);
             _go_GenedBtn.RemoveAt(i);
             if (_facebookUserMap.ContainsKey(_scoreInfo[i].fbID))

@@ -48,12 +48,15 @@ public class FeatureTakeOverImageSet : MonoBehaviour {
         // Expects at least as many ad image URLs as Images entries.
         WWW www = new WWW(MunerisController.GetInstance().GetAdsImageUrls()[index]);
         yield return www;
-        if (www.texture != null)
+        // A failed download has no image to show; the texture is read once, as each read makes one.
+        Texture2D texture = string.IsNullOrEmpty(www.error) ? www.texture : null;
+        if (texture != null)
         {
             Sprite sprite = new Sprite();
             // Uses the whole downloaded texture with the pivot at its lower-left corner.
-            sprite = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), Vector2.zero);
+            sprite = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), Vector2.zero);
             Images[index].sprite = sprite;
         }
+        www.Dispose();
     }
 }

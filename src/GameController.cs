@@ -2124,7 +2124,7 @@ public class GameController : MonoBehaviour
 
     private string getDeathReasonDescriptionKey()
     {
-		int deathMsgIndex = UnityEngine.Random.Range(1, 4);
+		int deathMsgIndex = UnityEngine.Random.Range(1, 5);
         switch (playerController.deathReason)
         {
             case PlayerController.playerCollisionResult.hitBomb:
@@ -2483,7 +2483,7 @@ public class GameController : MonoBehaviour
     public UILabel uiLabel_StageGetCoins;
     public void setMapUILabel()
     {
-        StartCoroutine("setDistanceLabel", 0.5);
+        StartCoroutine("setDistanceLabel", 0.5f);
         StartCoroutine("setStageGetCoins", 0.75f);
 
     }
@@ -2686,7 +2686,7 @@ public class GameController : MonoBehaviour
         if (_CurrentScore < 20000) return "10000 - 19999";
         if (_CurrentScore < 35000) return "20000 - 34999";
         if (_CurrentScore < 50000) return "35000 - 49999";
-        if (_CurrentScore < 65000) return "50000 - 74999";
+        if (_CurrentScore < 75000) return "50000 - 74999";
         if (_CurrentScore < 100000) return "75000 - 99999";
         if (_CurrentScore < 150000) return "100000 - 149999";
         if (_CurrentScore < 200000) return "150000 - 199999";

@@ -79,9 +79,8 @@ public class InputController : MonoBehaviour {
 		if (checkInvalidBounds ) {
 			Vector3 v_sp = Camera.main.WorldToScreenPoint ( TLInvalid.position );
 			Vector3 v_ep = Camera.main.WorldToScreenPoint ( BRInvalid.position );
-			// Width and height use absolute differences, but the origin is the top-left marker, so
-			// it is correct only when that marker has the smaller x and y.
-			_invalidRect = new Rect( v_sp.x, v_sp.y, Mathf.Abs (v_sp.x - v_ep.x), Mathf.Abs( v_sp.y - v_ep.y));
+			// Screen y grows upward, so the rectangle starts at the smaller x and y of the two markers.
+			_invalidRect = new Rect( Mathf.Min (v_sp.x, v_ep.x), Mathf.Min (v_sp.y, v_ep.y), Mathf.Abs (v_sp.x - v_ep.x), Mathf.Abs( v_sp.y - v_ep.y));
 			Debug.Log ("invlaid rect: " + _invalidRect);
 		}
 			

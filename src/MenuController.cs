@@ -214,7 +214,7 @@ public class MenuController : MonoBehaviour
         addProperty(UIPropertyType.string_Coins, GameController.GetInstance().currentCoins.ToString("D4"));
         addProperty(UIPropertyType.string_Score, GameController.GetInstance().currentScore.ToString("D8"));
         addProperty(UIPropertyType.int_Score, GameController.GetInstance().currentScore);
-        addProperty(UIPropertyType.string_TopScore, PlayerData.highestScore.ToString());
+        addProperty(UIPropertyType.string_TopScore, PlayerData.highestScore.ToString("D4"));
         addProperty(UIPropertyType.int_TopScore, PlayerData.highestScore);
         addProperty(UIPropertyType.string_Multiplier, "x" + GameController.GetInstance().AchievedMissionsCount);
         addProperty(UIPropertyType.int_Distance, 0);
@@ -260,16 +260,15 @@ public class MenuController : MonoBehaviour
         addProperty(UIPropertyType.bool_ContinueUseGems, GameController.GetInstance().continueCurrencyType != CurrencyType.Coin);
         addProperty(UIPropertyType.int_ContinuePrice, GameController.GetInstance().getContinuePrice());
 
-        // This only logs. The lines below still dereference the setting and will throw if it is
-        // null.
+        // This only logs; without the setting the three flags below are false.
         if(GameCharSceneSetting.GetGameCharSceneSetting() == null)
         {
             Debug.Log("Dev: GameCharSceneSetting.GetGameCharSceneSetting() == null (menuController Start())");
         }
 
-        addProperty(UIPropertyType.bool_hasGooglePlay, GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().canGooglePlayServices);
-        addProperty(UIPropertyType.bool_hasFacebook, GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().hasFacebook);
-        addProperty(UIPropertyType.bool_hasGameCircle, GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().hasAmazonGameCircle);
+        addProperty(UIPropertyType.bool_hasGooglePlay, GameCharSceneSetting.GetGameCharSceneSetting() != null && GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().canGooglePlayServices);
+        addProperty(UIPropertyType.bool_hasFacebook, GameCharSceneSetting.GetGameCharSceneSetting() != null && GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().hasFacebook);
+        addProperty(UIPropertyType.bool_hasGameCircle, GameCharSceneSetting.GetGameCharSceneSetting() != null && GameCharSceneSetting.GetGameCharSceneSetting().getGameCharSceneInfo().hasAmazonGameCircle);
 
         addProperty(UIPropertyType.int_energy, PlayerData.energy);
         addProperty(UIPropertyType.float_CurrentStamina, 0f);
@@ -285,6 +284,8 @@ public class MenuController : MonoBehaviour
             GetInstance().AddView(UIViewType.Update);
         }
     }
+    Action<int> _onCurrencyChanged, _onGemChanged, _onUtilsAhead1000Changed, _onUtilsAhead2500Changed, _onUtilsResurrectChanged, _onEnergyChanged;
+    Action<float> _onStaminaChanged, _onStaminaPerGameChanged;
     void addListeners()
     {
         GameController.OnComboBonusRequirementChanged += HandleGameControllerOnComboBonusRequirementChanged;
@@ -311,9 +312,8 @@ public class MenuController : MonoBehaviour
         PurchaseController.OnPurchaseCancelled += onPurchaseCancelled;
         PurchaseController.OnPurchaseFailed += onPurchaseFailed;
 
-        // These handlers are lambdas, so removeListeners cannot detach them. They stay subscribed
-        // to the static events after this object is destroyed.
-        PlayerData.OnCurrencyChanged += (int obj) =>
+        // These handlers are lambdas, kept in fields so that removeListeners can detach them.
+        PlayerData.OnCurrencyChanged += _onCurrencyChanged = (int obj) =>
         {
             changeProperty(UIPropertyType.int_OwnedCoins, obj);
             // The continue price and availability depend on the player's balance, so they are
@@ -324,7 +324,7 @@ public class MenuController : MonoBehaviour
             }
         };
 
-        PlayerData.OnGemChanged += (int obj) =>
+        PlayerData.OnGemChanged += _onGemChanged = (int obj) =>
         {
             changeProperty(UIPropertyType.int_OwnedGems, obj);
             if (GameController.GetInstance().currentGameState == GameController.gameState.askForContinue)
@@ -333,32 +333,32 @@ public class MenuController : MonoBehaviour
             }
         };
 
-        PlayerData.OnUtilsAhead1000Changed += (int obj) =>
+        PlayerData.OnUtilsAhead1000Changed += _onUtilsAhead1000Changed = (int obj) =>
         {
             changeProperty(UIPropertyType.int_UtilsAhead1000, obj);
         };
 
-        PlayerData.OnUtilsAhead2500Changed += (int obj) =>
+        PlayerData.OnUtilsAhead2500Changed += _onUtilsAhead2500Changed = (int obj) =>
         {
             changeProperty(UIPropertyType.int_UtilsAhead2500, obj);
         };
 
-        PlayerData.OnUtilsResurrectChanged += (int obj) =>
+        PlayerData.OnUtilsResurrectChanged += _onUtilsResurrectChanged = (int obj) =>
         {
             changeProperty(UIPropertyType.int_UtilsResurrect, obj);
         };
 
-        PlayerData.OnEnergyChanged += (int obj) =>
+        PlayerData.OnEnergyChanged += _onEnergyChanged = (int obj) =>
         {
             changeProperty(UIPropertyType.int_energy, obj);
         };
 
-        GameController.OnStaminaChanged += (float obj) =>
+        GameController.OnStaminaChanged += _onStaminaChanged = (float obj) =>
         {
             changeProperty(UIPropertyType.float_CurrentStamina, obj);
         };
 
-        GlobalSettings.StaminaPerGameChanged += (float obj) =>
+        GlobalSettings.StaminaPerGameChanged += _onStaminaPerGameChanged = (float obj) =>
         {
             changeProperty(UIPropertyType.float_TotalStamina, obj);
         };
@@ -370,9 +370,8 @@ public class MenuController : MonoBehaviour
     /// </summary>
     void HandleGameControllerOnGameStateChanged (GameController.gameState oldState, GameController.gameState currentState)
     {
-        // This is called with no null check, unlike in Start. It throws if the Muneris controller
-        // is absent.
-        changeProperty(UIPropertyType.bool_muneris_has_ads, MunerisController.GetInstance().HasAnyAds());
+        // Without the Muneris controller the flags are false, as in Start.
+        changeProperty(UIPropertyType.bool_muneris_has_ads, MunerisController.GetInstance() != null && MunerisController.GetInstance().HasAnyAds());
 
         currentView = getViewTypeFromState(currentState);
         if (currentState == GameController.gameState.pauseMenu)
@@ -394,9 +393,9 @@ public class MenuController : MonoBehaviour
         // Offers and corner eligibility are re-polled only on menu-type screens, not during play.
         if(currentState == GameController.gameState.IAP || currentState == GameController.gameState.store || currentState == GameController.gameState.startMenu || currentState == GameController.gameState.characterStore)
         {
-            changeProperty(UIPropertyType.bool_HasMunerisOffers, MunerisController.GetInstance().HasOffers());
+            changeProperty(UIPropertyType.bool_HasMunerisOffers, MunerisController.GetInstance() != null && MunerisController.GetInstance().HasOffers());
 
-            changeProperty(UIPropertyType.bool_isCornerModeEnabled, MunerisController.GetInstance().IsCornerModeEnabled() && (PlayerData.hasCornerRunCredit || (!PlayerData.hasCornerRunCredit && (HeyzapController.HasCornerVideo() || MunerisController.GetInstance().HasCornerVideo()))));
+            changeProperty(UIPropertyType.bool_isCornerModeEnabled, MunerisController.GetInstance() != null && MunerisController.GetInstance().IsCornerModeEnabled() && (PlayerData.hasCornerRunCredit || (!PlayerData.hasCornerRunCredit && (HeyzapController.HasCornerVideo() || MunerisController.GetInstance().HasCornerVideo()))));
         }
 
         changeProperty(UIPropertyType.bool_RestartingGame, GameController.GetInstance().isRestartingGame);
@@ -501,7 +500,7 @@ public class MenuController : MonoBehaviour
     }
     void HandleGameControllerOnNewHighscore (int obj)
     {
-        // The top score is padded to four digits here, but Start stores it unpadded.
+        // The top score is padded to four digits, as Start stores it.
         changeProperty(UIPropertyType.string_TopScore, obj.ToString("D4"));
         changeProperty(UIPropertyType.int_TopScore, obj);
     }
@@ -547,6 +546,15 @@ public class MenuController : MonoBehaviour
         PurchaseController.OnPurchaseFinished -= onPurchaseFinished;
         PurchaseController.OnPurchaseCancelled -= onPurchaseCancelled;
         PurchaseController.OnPurchaseFailed -= onPurchaseFailed;
+
+        PlayerData.OnCurrencyChanged -= _onCurrencyChanged;
+        PlayerData.OnGemChanged -= _onGemChanged;
+        PlayerData.OnUtilsAhead1000Changed -= _onUtilsAhead1000Changed;
+        PlayerData.OnUtilsAhead2500Changed -= _onUtilsAhead2500Changed;
+        PlayerData.OnUtilsResurrectChanged -= _onUtilsResurrectChanged;
+        PlayerData.OnEnergyChanged -= _onEnergyChanged;
+        GameController.OnStaminaChanged -= _onStaminaChanged;
+        GlobalSettings.StaminaPerGameChanged -= _onStaminaPerGameChanged;
     }
     /// <summary>
     /// Duplicates are ignored with a warning and the first value is kept. obj must be non-null

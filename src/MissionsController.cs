@@ -98,7 +98,6 @@ public class MissionsController : MonoBehaviour
 		// Needs an AudioSource on this GameObject; missionAccomplished plays this clip.
 		audio.clip = AudioContainer.getAudioClip("mission");
 		audio.volume = PlayerData.settingsSoundVolume;
-		// This subscription is never removed in OnDestroy, unlike the GameController handlers.
 		PlayerData.OnSoundVolumeChanged+=onSoundVolumeChanged;
 		UpdateMissionFromPlayerData();
 	}
@@ -158,6 +157,7 @@ public class MissionsController : MonoBehaviour
 	{
 		GameController.OnPrepareRun -= onPrepareRun;
 		GameController.OnGameFinishedDistance-=HandleGameControllerOnGameFinishedDistance;
+		PlayerData.OnSoundVolumeChanged-=onSoundVolumeChanged;
 	}
 	
 	void onPrepareRun()

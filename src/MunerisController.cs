@@ -260,8 +260,10 @@ public class MunerisController : MonoBehaviour {
 			reportEventsRunning = true;
 			
 			// Waits one fixed step so a state change raised in the same frame can set
-			// reportEventsOnHold again before anything is sent.
-			yield return new WaitForFixedUpdate();
+			// reportEventsOnHold again before anything is sent; a pause or quit flush sends at once,
+			// as no later frame may run.
+			if(reportEventsWaitFrames)
+				yield return new WaitForFixedUpdate();
 				
 			while(appEvents.Count > 0) {
 				

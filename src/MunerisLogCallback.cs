@@ -91,8 +91,8 @@ public void OnProductMessageReceive(ProductMessage productMessage) {
     Log("green", MethodInfo.GetCurrentMethod(), productMessage);
 }
 public void OnEvent(string eventName, Hashtable args) {
-    // Changes the caller's Hashtable, and Add throws if the args already hold the "(event name)"
-    // key.
+    // A copy, so the caller's Hashtable is left as it was.
+    args = new Hashtable(args);
     args.Add("(event name)", eventName);
     Log("green", MethodInfo.GetCurrentMethod(), args);
 }

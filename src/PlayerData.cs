@@ -198,7 +198,8 @@ public static class PlayerData
 	/// Coins have two storage layouts. If "cCoins" is absent, the value comes from the legacy
 	/// "availableCoins" key and is immediately rewritten through the setter into the checked
 	/// layout. If "cCoins" exists, "aCoins" holds the encrypted amount. Its plain text must hash to
-	/// "cCoins", and "cCoins" must hash to "eeset". If neither key exists, the getter returns 0.
+	/// "cCoins", and "cCoins" must hash to "eeset", else the getter returns 0. If neither key
+	/// exists, the getter returns 0.
 	/// </summary>
 	public static int currency {
 		get {
@@ -219,8 +220,6 @@ public static class PlayerData
 				if (!GameController.VerifyMd5Hash(dataString, PlayerPrefs.GetString("cCoins"))
 					|| !GameController.VerifyMd5Hash(PlayerPrefs.GetString("cCoins"), PlayerPrefs.GetString("eeset"))) {
 					currency = 0;
-					GameObject gg = null;
-					gg.name = String.Empty;
 				}
 			}
 			return currency;
@@ -287,8 +286,6 @@ public static class PlayerData
 				if (!GameController.VerifyMd5Hash(dataString, PlayerPrefs.GetString("cGems"))
 					|| !GameController.VerifyMd5Hash(PlayerPrefs.GetString("cGems"), PlayerPrefs.GetString("eeset_gem"))) {
 					currency = 0;
-					GameObject gg = null;
-					gg.name = String.Empty;
 				}
 			}
 			return currency;
@@ -1217,7 +1214,7 @@ public static class PlayerData
 	/// </summary>
 	private static List<string> _allPrefKeys = new List<string>(new string[] {
 		"highestScore", "pendToPostHighestScore", "longestRun", "lastRun", "mostCoins", "totalGames", 
-		"totalDistance", "totalCoins", "aCoins", "availableCoins", "cCoins", "availableGems", "totalGems", 
+		"totalDistance", "totalCoins", "aCoins", "availableCoins", "availableGems", "totalGems", 
 		"aGems", "highestMultiplier", "settingsSensitivity", "settingsSoundVolume", "settingsMusicVolume",
 		"currentRoadTutorialProgress", "powerupMagnet", "powerupMegaCoin", "powerupInvisibility", 
 		"powerupBoost", "powerupCoinValues", "utilsResurrect", "utilsAhead1000", "utilsAhead2500", 

@@ -29,7 +29,8 @@ public class RoadTutorialController {
         if((GameController.isCornerRun && !didShowCornerTutor) || (tutorialIndex > LatestTutorialTriggered)) {
             FlurryController.LogEvent("Road Tutorial Segment Reached", "segment" , tutorialIndex.ToString());
 
-            LatestTutorialTriggered = tutorialIndex;
+            // A corner run's lower index leaves the saved progress where it is.
+            LatestTutorialTriggered = Mathf.Max(LatestTutorialTriggered, tutorialIndex);
             if (OnRoadTutorialTriggered != null) {
                 OnRoadTutorialTriggered(tutorialIndex, direction);
                 Debug.Log("TriggerTutorialIfNotShownYet: " + tutorialIndex);

@@ -5,9 +5,13 @@ public class UIBlackoutController : MonoBehaviour
 {
     void Awake()
     {
-        // This handler is never removed. onBlackOutFinished has no caller in this class and is
-        // presumably invoked by name.
+        // onBlackOutFinished has no caller in this class and is presumably invoked by name.
         GameController.OnGameStarted += new Action(onGameStarted);
+    }
+
+    void OnDestroy()
+    {
+        GameController.OnGameStarted -= new Action(onGameStarted);
     }
 
     void onGameStarted()

@@ -13,7 +13,7 @@ public class UILocalizeWithFont : MonoBehaviour
     /// Localize the widget on enable, but only if it has been started already.
     /// </summary>
 
-    void OnLocalize(Localization loc) { if (mLanguage != loc.currentLanguage) Localize(false); }
+    void OnLocalize(Localization loc) { if (mLanguage != loc.currentLanguage) Localize(true); }
     void OnEnable() { if (mStarted && Localization.instance != null) Localize(false); }
 
     void Start()
@@ -28,8 +28,7 @@ public class UILocalizeWithFont : MonoBehaviour
 
     public void Localize(bool isForce = false)
     {
-        // Skips work when the key is unchanged unless forced, so a language change alone with the
-        // same key does nothing without isForce.
+        // Skips work when the key is unchanged unless forced; a language change forces it.
         if (currentKey == key && !isForce) return;
 
         Localization loc = Localization.instance;

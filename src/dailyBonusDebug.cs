@@ -18,9 +18,9 @@ public class dailyBonusDebug : MonoBehaviour {
         else if (ddb == debugdb.resetDay)
         {
             PlayerData.numCollectedStamp = 0;
-            // Clears the stamps and schedules the next one 88640 seconds ahead, the same gap as
+            // Clears the stamps and schedules the next one 86400 seconds ahead, the same gap as
             // addStamp.
-            PlayerData.nextCollectStampTime = TimeManager.GetTargetDateTime(88640).ToString();
+            PlayerData.nextCollectStampTime = TimeManager.GetTargetDateTime(86400).ToString();
         }
         else if (ddb == debugdb.addCoin)
         {

@@ -105,9 +105,10 @@ public class MenuRulesTests
 		TestGame.NoScriptErrors();
 	}
 
-	// The daily stamp comes due only for a player who has been through the whole road tutorial.
+	// The daily stamp comes due only for a player who has been through the whole road tutorial; the
+	// next is due a day later, and the third stamp on the card pays a prize.
 	[Fact]
-	public void DailyStamp_DueOnlyOnceTheRoadTutorialIsDone()
+	public void DailyStamp_DueOnlyOnceTheRoadTutorialIsDone_ThreeStampsPay()
 	{
 		TestGame.Start("DailyStamp");
 		TestGame.Click("DebugAddDay");
@@ -122,5 +123,19 @@ public class MenuRulesTests
 		TestGame.Click("DebugAddDay");
 		EngineHost.Run(1f);
 		Assert.Equal(State.dailyBonus, GameScene.State);
+		Assert.Equal(1, PlayerData.numCollectedStamp);
+		Assert.InRange((System.DateTime.Parse(PlayerData.nextCollectStampTime) - System.DateTime.Now).TotalHours, 23.9, 24.0);
+
+		int coins = PlayerData.currency;
+		for (int day = 2; day <= 3; day++)
+		{
+			TestGame.Gui(Gui.MainMenu);
+			TestGame.Click("DebugAddDay");
+			EngineHost.Run(1f);
+			Assert.Equal(day, PlayerData.numCollectedStamp);
+		}
+		EngineHost.Run(6f);
+		Assert.True(PlayerData.currency > coins);
+		TestGame.NoScriptErrors();
 	}
 }

@@ -3,7 +3,8 @@ using Xunit;
 using R = PlayerController.playerCollisionResult;
 using A = PlayerController.playerAction;
 
-// The rules a run rests on: collision zones, swipe thresholds, the continue price.
+// The rules a run rests on: collision zones, swipe thresholds and the blocked region, the road
+// tutorial's progress, the continue price.
 public class RunRulesTests
 {
 	static PlayerController P { get { return RunDriver.P; } }
@@ -147,6 +148,44 @@ public class RunRulesTests
 			else Touch(TouchPhase.Stationary, from + new Vector2(dx, dy));
 		string got = P.currentAction == A.jumping ? "up" : P.currentAction == A.sliding ? "down" : P.tilt < 0 ? "left" : P.tilt > 0 ? "right" : "none";
 		Assert.Equal(expected, got);
+	}
+
+	// A touch that begins between the two markers (top-left and bottom-right on the screen, where y
+	// grows upward) is not followed.
+	[Fact]
+	public void Swipe_StartedInsideTheBlockedRegionIsIgnored()
+	{
+		RunDriver.Start("rule-swipe-blocked");
+		RunDriver.Play();
+		InputController input = InputController.GetInstance();
+		input.checkInvalidBounds = true;
+		input.TLInvalid = new GameObject("TL").transform;
+		input.TLInvalid.position = Camera.main.ScreenToWorldPoint(new Vector3(200f, 420f, 10f));
+		input.BRInvalid = new GameObject("BR").transform;
+		input.BRInvalid.position = Camera.main.ScreenToWorldPoint(new Vector3(280f, 380f, 10f));
+		input.init();
+		Touch(TouchPhase.Began, new Vector2(240f, 400f));
+		Touch(TouchPhase.Moved, new Vector2(240f, 408f));
+		Touch(TouchPhase.Stationary, new Vector2(240f, 408f));
+		Assert.NotEqual(A.jumping, P.currentAction);
+	}
+
+	// A corner run shows its tutorial step whatever the progress, and a lower step leaves the
+	// saved progress where it was.
+	[Fact]
+	public void RoadTutorial_CornerRunKeepsTheSavedProgress()
+	{
+		RunDriver.Start("rule-tutorial-corner");
+		RoadTutorialController.LatestTutorialTriggered = 3;
+		GameController.currentGameMode = GameMode.CornerRun;
+		try
+		{
+			RoadTutorialController.SaveTutorialsDone();
+			Assert.True(RoadTutorialController.TriggerTutorialIfNotShownYet(1, RoadCell.cellDirection.north));
+			RoadTutorialController.SaveTutorialsDone();
+			Assert.Equal(3, PlayerData.currentRoadTutorialProgress);
+		}
+		finally { GameController.currentGameMode = GameMode.Normal; }
 	}
 
 	static void Touch(TouchPhase phase, Vector2 at)

@@ -49,8 +49,8 @@ public class ServiceJobsTests
 		TestGame.Gui(G.MainMenu);
 		EngineHost.Run(0.5f);
 		Assert.False(Sent("@ Title Screen"));
+		// no frame runs once the app is in the background
 		EngineHost.ApplicationPause(true);
-		EngineHost.Frame();
 		Assert.True(Sent("@ Title Screen"));
 		TestGame.NoScriptErrors();
 	}
@@ -165,6 +165,10 @@ public class ServiceJobsTests
 		UILabel title = GameScene.Find("TitleLabel").GetComponent<UILabel>();
 		Assert.Equal("Tap to run!", title.text);
 		Assert.Same(DevicesLanguageChecking.instance.fontReferences[2], title.font);
+		Localization.instance.languages["German"] = new Dictionary<string, string> { { "Tap to start", "Tippen zum Laufen" } };
+		Localization.instance.currentLanguage = "German";
+		title.gameObject.SendMessage("OnLocalize", Localization.instance);
+		Assert.Equal("Tippen zum Laufen", title.text);
 		Assert.Same(DevicesLanguageChecking.instance.fontReferences[0], LocalizedFontSettings.Fonts["Japanese"]);
 		Assert.Equal("v1.0.0", GameScene.Find("VersionLabel").GetComponent<UILabel>().text);
 

@@ -1,13 +1,15 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 using G = GuiEvents.GuiEventType;
 
-// The save-data checks and migration, and the view stack.
+// The save-data checks and migration, the view stack, and a scene that starts again.
 public class ServiceRulesTests
 {
 	// A coins or gems entry edited by hand: its amount no longer hashes to the check entry, or the
-	// check entry no longer hashes to the second one. The game refuses the value by throwing.
+	// check entry no longer hashes to the second one. The game refuses the value: it reads as 0.
 	[Theory]
 	[InlineData("Coins", false)]
 	[InlineData("Coins", true)]
@@ -23,8 +25,7 @@ public class ServiceRulesTests
 		PlayerPrefs.Save();
 
 		TestGame.Start("tamper-" + entry + rehashed, keepSave: true);
-		Func<object> read = () => entry == "Coins" ? PlayerData.currency : PlayerData.gems;
-		Assert.Throws<NullReferenceException>(read);
+		Assert.Equal(0, entry == "Coins" ? PlayerData.currency : PlayerData.gems);
 		Assert.Equal(entry == "Coins" ? 9 : 800, entry == "Coins" ? PlayerData.gems : PlayerData.currency);
 	}
 
@@ -42,20 +43,28 @@ public class ServiceRulesTests
 		TestGame.NoScriptErrors();
 	}
 
-	// An old save (legacy coin entry, values under the old key) is re-encrypted with the install id
-	// and marked version 2; a save without a version also has its scores reset.
+	// An old save (legacy coin entry, or checked coins whose check entries are plain hashes; values
+	// under the old key) is re-encrypted with the install id and marked version 2; a save without a
+	// version also has its scores reset.
 	[Theory]
-	[InlineData(null, 0)]
-	[InlineData("1", 4000)]
-	public void SaveMigration_OldSavesAreReencrypted(string version, int highScoreAfter)
+	[InlineData(null, 0, false)]
+	[InlineData("1", 4000, false)]
+	[InlineData("1", 4000, true)]
+	public void SaveMigration_OldSavesAreReencrypted(string version, int highScoreAfter, bool checkedCoins)
 	{
-		string name = "migrate-" + (version ?? "none");
+		string name = "migrate-" + (version ?? "none") + checkedCoins;
 		TestGame.Start(name);
 		string oldKey = version == null ? "OLD_SAVE_KEY_PLACEHOLDER" : SystemInfo.deviceUniqueIdentifier;
 		TEA tea = new TEA();
 		PlayerPrefs.DeleteAll();
 		if (version != null) PlayerPrefs.SetString("saveVersion", version);
-		PlayerPrefs.SetString("availableCoins", tea.Encrypt("1500", oldKey));
+		if (checkedCoins)
+		{
+			PlayerPrefs.SetString("aCoins", tea.Encrypt("1500", oldKey));
+			PlayerPrefs.SetString("cCoins", GameController.GetMd5Hash("1500"));
+			PlayerPrefs.SetString("eeset", GameController.GetMd5Hash(GameController.GetMd5Hash("1500")));
+		}
+		else PlayerPrefs.SetString("availableCoins", tea.Encrypt("1500", oldKey));
 		PlayerPrefs.SetString("highestScore", tea.Encrypt("4000", oldKey));
 		PlayerPrefs.SetString("energy", tea.Encrypt("3", oldKey));
 		PlayerPrefs.Save();
@@ -97,5 +106,26 @@ public class ServiceRulesTests
 		TestGame.Gui(G.RemoveView);
 		Assert.Equal(UIViewType.None, m.GetTopView());
 		TestGame.NoScriptErrors();
+	}
+
+	// A scene that starts again (as after a reload) leaves no handler of the old one on the static
+	// events, so nothing runs twice or on destroyed objects.
+	[Fact]
+	public void Restart_LeavesNoHandlersOfTheOldSceneOnStaticEvents()
+	{
+		TestGame.Start("reload");
+		Dictionary<string, int> before = Handlers();
+		TestGame.Start("reload", keepSave: true);
+		Assert.Equal(before, Handlers());
+	}
+
+	static Dictionary<string, int> Handlers()
+	{
+		Dictionary<string, int> counts = new Dictionary<string, int>();
+		foreach (Type t in typeof(GameController).Assembly.GetTypes())
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+				if (typeof(Delegate).IsAssignableFrom(f.FieldType) && !t.ContainsGenericParameters)
+					counts[t.Name + "." + f.Name] = (f.GetValue(null) as Delegate)?.GetInvocationList().Length ?? 0;
+		return counts;
 	}
 }

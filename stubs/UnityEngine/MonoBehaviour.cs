@@ -120,12 +120,15 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WWW
+	public sealed class WWW : IDisposable
 	{
 		public string url { get; }
 		public bool isDone => true;
 		public string error { get; }
-		public byte[] bytes { get; }
+		public byte[] bytes { get; private set; }
+
+		// Lets go of the downloaded data.
+		public void Dispose() { bytes = null; }
 
 		public WWW(string url)
 		{
